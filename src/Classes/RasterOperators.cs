@@ -136,7 +136,7 @@ namespace BMPSitingTool.Classes
 
             // Release the raster workspace factory
             if (pOutRasterWorkspaceFactory != null)
-                Marshal.FinalReleaseComObject(pOutRasterWorkspaceFactory);
+                ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutRasterWorkspaceFactory);
         }
     }
 }

@@ -447,7 +447,7 @@ namespace BMPSitingTool.Forms
 
                 // The new shapefile has to be found in the map under CreatedFlayerName. If it is
                 // not there, outLayer is null and the next line throws into the catch.
-                outLayer = SitingToolUtilities.GetInputFeatureLayer(CreatedFlayerName, pMap);
+                outLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(CreatedFlayerName, pMap);
                 pWholeExtentFeatureCursor = outLayer.FeatureClass.Update(null, false);
                 pWholeExtentFeature = outLayer.FeatureClass.CreateFeature();
                 pWholeExtentFeature.Shape = pPoly;

@@ -43,7 +43,7 @@ namespace BMPSitingTool.Forms
                 // Looks up the buffer output by the same naming pattern that PrepareBufferFeature
                 // produces. If the counters change between the two calls, the layer is not found
                 // and null is returned.
-                pFeatureLayer = SitingToolUtilities.GetInputFeatureLayer(Settings.Streamdata + Resource.Buf +
+                pFeatureLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(Settings.Streamdata + Resource.Buf +
                   Convert.ToString(SitingToolGlobal.createdSoilCount) + "_" +
                   Convert.ToString(SitingToolGlobal.appCount), pMap);                
             }
@@ -111,7 +111,7 @@ namespace BMPSitingTool.Forms
                     // Forces the COM input layer to be released so that it does not keep the
                     // working shapefile locked for later copies and deletes. Nothing may use this
                     // layer after the method returns.
-                    Marshal.FinalReleaseComObject(pIFeatureInputLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pIFeatureInputLayer);
                 }
             }
             return pFeatureLayer;
@@ -181,7 +181,7 @@ namespace BMPSitingTool.Forms
                     // Reuses pIFeatureInputLayer, so the finally block releases the "BB_Area"
                     // layer found here rather than the land use input layer. That input layer is
                     // never released on this path.
-                    pIFeatureInputLayer = SitingToolUtilities.GetInputFeatureLayer(strResult + "BB_Area", pMap);
+                    pIFeatureInputLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(strResult + "BB_Area", pMap);
                     if (pIFeatureInputLayer != null) pMap.DeleteLayer(pIFeatureInputLayer);
                     Logger.WriteToLog(SitingToolBar.LOGFILE, "No features satisfy land use vector data criteria for " + oBMP.BMPName + ".");
                     return null;
@@ -203,7 +203,7 @@ namespace BMPSitingTool.Forms
                 // PrepareBufferFeature writes its output under the input name plus Resource.Buf
                 // and the two global counters. The name built here must follow the same pattern,
                 // or the lookup returns null.
-                pIFeatLay = SitingToolUtilities.GetInputFeatureLayer(pIFeatLay.Name + Resource.Buf +
+                pIFeatLay = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(pIFeatLay.Name + Resource.Buf +
                     Convert.ToString(SitingToolGlobal.createdSoilCount) + "_" +
                     Convert.ToString(SitingToolGlobal.appCount), pMap);
                 
@@ -218,7 +218,7 @@ namespace BMPSitingTool.Forms
             { 
                 if (pIFeatureInputLayer != null) 
                 {
-                    Marshal.FinalReleaseComObject(pIFeatureInputLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pIFeatureInputLayer);
                 }
             }
             return pIFeatLay;
@@ -289,7 +289,7 @@ namespace BMPSitingTool.Forms
             {
                 if (pIFeatureInputLayer != null)
                 {
-                    Marshal.FinalReleaseComObject(pIFeatureInputLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pIFeatureInputLayer);
                 }
             }
             return pIFeatureLayer;
@@ -486,7 +486,7 @@ namespace BMPSitingTool.Forms
             {
                 if (pIFeatureInputLayer != null)
                 {
-                    Marshal.FinalReleaseComObject(pIFeatureInputLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pIFeatureInputLayer);
                 }
             }
             return pFeatureLayer;
@@ -582,7 +582,7 @@ namespace BMPSitingTool.Forms
             {
                 if (pIFeatureInputLayer != null)
                 {
-                    Marshal.FinalReleaseComObject(pIFeatureInputLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pIFeatureInputLayer);
                 }
             }            
             return pFeatureLayer;

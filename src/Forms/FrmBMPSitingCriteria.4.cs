@@ -95,7 +95,7 @@ namespace BMPSitingTool.Forms
                     // The temporary conversion layer is released in every case, including the
                     // early returns; the exported layer added to the map is a separate object and
                     // stays alive.
-                    Marshal.FinalReleaseComObject(pRasterFLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterFLayer);
                 }
             }
             return pNewFeatureLayer;
@@ -186,13 +186,13 @@ namespace BMPSitingTool.Forms
             {
                 if (pRasterLyr != null)
                 {
-                    Marshal.FinalReleaseComObject(pRasterLyr);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterLyr);
                 }
                 // The converted slope layer is never added to the map here, so releasing it only
                 // drops this method's reference.
                 if (pFeatureLayerRasterFLayer != null)
                 {
-                    Marshal.FinalReleaseComObject(pFeatureLayerRasterFLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatureLayerRasterFLayer);
                 }
 
             }
@@ -278,13 +278,13 @@ namespace BMPSitingTool.Forms
             {
                 if (pRasterLyr != null)
                 {
-                    Marshal.FinalReleaseComObject(pRasterLyr);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterLyr);
                 }
                 // Releasing the layer after DeleteLayer is in order because the map no longer
                 // holds it; on the early returns it may still be in the map.
                 if (pFeatureLayerRasterFLayer != null  )
                 {
-                    Marshal.FinalReleaseComObject(pFeatureLayerRasterFLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatureLayerRasterFLayer);
                 }
             }
             return pNewFeatureLayer;

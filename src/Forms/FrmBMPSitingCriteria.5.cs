@@ -52,13 +52,13 @@ namespace BMPSitingTool.Forms
 					// FinalReleaseComObject drops every runtime reference to this COM object, so
 					// the caller must not use the passed layer after this method returns. The same
 					// rule holds for every layer parameter below.
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInRasterLay);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInRasterLay);
 				}
 
 				if (pInImpLayer != null)
 				{
 					pMap.DeleteLayer(pInImpLayer);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInImpLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInImpLayer);
 				}
 
 				#region Soil depth less than 20in layers
@@ -74,7 +74,7 @@ namespace BMPSitingTool.Forms
 				if (pWTLayer != null)
 				{
 					pMap.DeleteLayer(pWTLayer);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWTLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWTLayer);
 				}
 
 				if (pRoadLayer != null)
@@ -85,35 +85,35 @@ namespace BMPSitingTool.Forms
 					// FinalReleaseComObject on the next line, because the object cannot be used
 					// after that call.
 					SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pRoadLayer.Name);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pRoadLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRoadLayer);
 				}
 
 				if (pStreamLayer != null)
 				{
 					pMap.DeleteLayer(pStreamLayer);
 					SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pStreamLayer.Name);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pStreamLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pStreamLayer);
 				}
 
 				if (pLanduseLayer != null)
 				{
 					pMap.DeleteLayer(pLanduseLayer);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLanduseLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLanduseLayer);
 				}
 				if (pInFlowLayer != null)
 				{
 					pMap.DeleteLayer(pInFlowLayer);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInFlowLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInFlowLayer);
 				}
 				if (pInmrlcLayer != null)
 				{
 					pMap.DeleteLayer(pInmrlcLayer);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInmrlcLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInmrlcLayer);
 				}
 				if (pInSlopeLayer != null)
 				{
 					pMap.DeleteLayer(pInSlopeLayer);
-					System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInSlopeLayer);
+					ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInSlopeLayer);
 				}
 
 				//delete intermediate road, stream, and land use layers

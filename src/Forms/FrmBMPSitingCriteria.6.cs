@@ -667,9 +667,9 @@ namespace BMPSitingTool.Forms
                 // layerObj keeps only the last layer looked up; the final release reaches that one
                 // object.
                 if ((tableObj != null))
-                    Marshal.FinalReleaseComObject(tableObj);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(tableObj);
                 if ((layerObj != null))
-                    Marshal.FinalReleaseComObject(layerObj);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(layerObj);
             }
 
             // Reached both after all checks pass and after an exception was caught, so callers

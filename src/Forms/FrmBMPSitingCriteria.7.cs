@@ -346,7 +346,7 @@ namespace BMPSitingTool.Forms
             finally
             {
                 if (pFeatLyr != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatLyr);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatLyr);
             }
         }	
 
@@ -458,11 +458,11 @@ namespace BMPSitingTool.Forms
          finally 
          { 
                 if (pOutputFC != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pOutputFC);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutputFC);
                 if (pInLayer != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInLayer);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInLayer);
                 if (pInFeatLyr != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInFeatLyr);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInFeatLyr);
          } 
         }
 
@@ -546,17 +546,17 @@ namespace BMPSitingTool.Forms
             finally
             {
                 if (pColor != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pColor);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pColor);
                 if (pSymbol != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pSymbol);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pSymbol);
                 if (pMarkerSym != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pMarkerSym);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pMarkerSym);
                 if (pLineSym != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLineSym);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLineSym);
                 if (pFillSym != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFillSym);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFillSym);
                 if (pOutlineSymbol != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pOutlineSymbol);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutlineSymbol);
             }
         }
 

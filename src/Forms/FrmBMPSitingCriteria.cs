@@ -26,6 +26,407 @@ namespace BMPSitingTool.Forms
 {
     public partial class FrmBMPSitingCriteria : Form
     {
+        private IApplication m_application;
+        private SitingToolSettings _settings;
+        private BMPCriteria _bMPCriteria;
+        private SelectedBMPType _selectedBMPType;
+        /// <summary>
+        /// The layer-name form of the practice being generated; its intermediate and result names
+        /// start with it.
+        /// </summary>
+        private string strResult;
+        /// <summary>For each selected practice, the progress bar's value once that practice is done.</summary>
+        private System.Collections.Generic.Dictionary<string, int> numProgressEachBMP = new System.Collections.Generic.Dictionary<string, int>();
+        /// <summary>The field that summarizeWeights fills and the result layer keeps.</summary>
+        private const string strWeightField = "Weight";
+
+        public FrmBMPSitingCriteria()
+        {
+            InitializeComponent();
+        }
+
+        public IApplication ArcGISApplication
+        {
+            set { m_application = value; }
+        }
+
+        public SitingToolSettings Settings
+        {
+            get { return _settings; }
+            set { _settings = value; }
+        }
+
+        internal BMPCriteria BMPCriteria
+        {
+            get { return _bMPCriteria; }
+            set { _bMPCriteria = value; }
+        }
+
+        internal SelectedBMPType SelectedBMPType
+        {
+            get { return _selectedBMPType; }
+            set { _selectedBMPType = value; }
+        }
+
+        /// <summary>
+        /// Starts a siting run of every selected practice. Each run gets the next number, which all
+        /// its intermediate and result names carry.
+        /// </summary>
+        private void cmdRun_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                SitingToolGlobal.appCount++;
+                System.Collections.ArrayList pcolResult = new System.Collections.ArrayList();
+                Generate_Selected_BMPs(ref pcolResult);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at cmdRun_Click: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at cmdRun_Click: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Map units per foot: criteria distances are given in feet, and a DEM in feet needs no z
+        /// factor on a map in feet.
+        /// </summary>
+        private double Get_Scale_Factor(esriUnits pUnits)
+        {
+            switch (pUnits)
+            {
+                case esriUnits.esriMeters:
+                    return 0.3048;
+                case esriUnits.esriKilometers:
+                    return 0.0003048;
+                case esriUnits.esriCentimeters:
+                    return 30.48;
+                case esriUnits.esriMillimeters:
+                    return 304.8;
+                case esriUnits.esriInches:
+                    return 12;
+                case esriUnits.esriYards:
+                    return 1.0 / 3.0;
+                case esriUnits.esriMiles:
+                    return 1.0 / 5280;
+                default:
+                    return 1;
+            }
+        }
+
+        /// <summary>
+        /// The practice's name as layer and shapefile names take it: letters and digits only, so
+        /// "Green Roof" gives "GreenRoof".
+        /// </summary>
+        private string GetBMPLayerNameFromTypeName(string strBMPType)
+        {
+            return new string(strBMPType.Where(char.IsLetterOrDigit).ToArray());
+        }
+
+        /// <summary>
+        /// The number of progress steps of a run: one per criterion that Generate_One_BMP applies
+        /// (on, with its input set), and one more per practice. numProgressEachBMP gets the running
+        /// total at the end of each practice.
+        /// </summary>
+        private int ComputeProgressCount()
+        {
+            int total = 0;
+            numProgressEachBMP.Clear();
+            foreach (string strBMP in _selectedBMPType.SelectedBMP)
+            {
+                BMPobj oBMP = _bMPCriteria.GetOneBMP(strBMP);
+                string[] states = { oBMP.DC_RB_State, oBMP.DC_SB_State, oBMP.DC_WT_State, oBMP.DC_HG_State, oBMP.DC_BB_State, oBMP.DC_RLU_State, oBMP.DC_LO_State, oBMP.DC_IMP_State, oBMP.DC_DA_State, oBMP.DC_DS_State };
+                string[] inputs = { Settings.Roaddata, Settings.Streamdata, Settings.WTdata, Settings.Soildata, Settings.Landusedata, Settings.RasterLanduseData, Settings.Landownerdata, Settings.Imperviousdata, Settings.DEMdata, Settings.DEMdata };
+                total++;
+                for (int i = 0; i < states.Length; i++)
+                {
+                    if (states[i] == "1" && !string.IsNullOrEmpty(inputs[i]))
+                        total++;
+                }
+                numProgressEachBMP[strBMP] = total;
+            }
+            return total;
+        }
+
+        private void UpdateProgressBar()
+        {
+            sitingProgressBar.PerformStep();
+            sitingProgressBar.Refresh();
+        }
+
+        /// <summary>Sets the progress bar to the given step count.</summary>
+        private void AdjustProgressBar(int iValue)
+        {
+            sitingProgressBar.Value = Math.Max(sitingProgressBar.Minimum, Math.Min(sitingProgressBar.Maximum, iValue));
+            sitingProgressBar.Refresh();
+        }
+
+        /// <summary>
+        /// Gives the run a new ResultN folder beside the map document, makes sure the cache folder
+        /// exists, and copies the soil table and the land use lookup table into the result folder,
+        /// where the run reads them.
+        /// </summary>
+        private bool CreateWorkfolder()
+        {
+            try
+            {
+                IMxDocument pDoc = (IMxDocument)m_application.Document;
+                IMap pMap = pDoc.FocusMap;
+
+                SitingToolUtilities.SetDataDirectory_ResultFolder(m_application, _settings);
+                Directory.CreateDirectory(_settings.Rasterfolder);
+
+                IWorkspace pWorkspace = SitingToolUtilities.GetWorkspace(_settings.WorkingfolderParent);
+                ITable pTable = SitingToolUtilities.GetInputTable(_settings.SoilTable, pMap);
+                if (pTable != null)
+                    Copy_Table_Data(pTable, _settings.SoilTable, pWorkspace);
+                pTable = SitingToolUtilities.GetInputTable(_settings.RasterLanduseTable, pMap);
+                if (pTable != null)
+                    Copy_Table_Data(pTable, _settings.RasterLanduseTable, pWorkspace);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at CreateWorkfolder: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at CreateWorkfolder: " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Exports the features of the map layer strLayerName into the result folder as a shapefile
+        /// of the same name. Practices that share an input share its copy. Returns false when the
+        /// layer is not in the map or the export fails.
+        /// </summary>
+        private bool Copy_FeatureData_toWorkfolder(string strLayerName)
+        {
+            IMxDocument pDoc = (IMxDocument)m_application.Document;
+            IMap pMap = pDoc.FocusMap;
+            try
+            {
+                if (SitingToolUtilities.OpenShapeFile(_settings.WorkingfolderParent, strLayerName) != null)
+                    return true;
+
+                IFeatureLayer pLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(strLayerName, pMap);
+                if (pLayer == null)
+                    return false;
+
+                IDataset pInDS = (IDataset)pLayer.FeatureClass;
+                IFeatureClassName pOutFeatureClassName = new FeatureClassName() as IFeatureClassName;
+                IDatasetName pOutDatasetName = (IDatasetName)pOutFeatureClassName;
+                IWorkspaceName pWSName = new WorkspaceName() as IWorkspaceName;
+                pWSName.PathName = _settings.WorkingfolderParent;
+                pWSName.WorkspaceFactoryProgID = "esriDataSourcesFile.shapefileworkspacefactory.1";
+                pOutDatasetName.WorkspaceName = pWSName;
+                pOutDatasetName.Name = strLayerName;
+
+                IExportOperation pExportOp = new ExportOperation() as IExportOperation;
+                pExportOp.ExportFeatureClass((IDatasetName)pInDS.FullName, null, null, null, pOutFeatureClassName, 0);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at Copy_FeatureData_toWorkfolder: " + strLayerName + ". " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Copy_FeatureData_toWorkfolder: " + strLayerName + ". " + ex.Message);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Copies the soil layer into the result folder and joins the soil table (already there) to
+        /// it on the given fields. strSoilResultName gets the name of the joined shapefile; it stays
+        /// as it was when a step fails.
+        /// </summary>
+        private void Copy_SoilFeatureData_toWorkfolder(string strSoilData, string strSoilTable, string strLayerField, string strTableField, ref string strSoilResultName)
+        {
+            try
+            {
+                if (!Copy_FeatureData_toWorkfolder(strSoilData))
+                    return;
+
+                IFeatureLayer pSoilLayer = SitingToolUtilities.GetFeatureLayer(_settings.WorkingfolderParent, strSoilData);
+                IStandaloneTable pSoilTable = SitingToolUtilities.GetDataTable(_settings.WorkingfolderParent, strSoilTable);
+                ITable pLayerTable = ((IDisplayTable)pSoilLayer).DisplayTable;
+                ITable pTable = ((IDisplayTable)pSoilTable).DisplayTable;
+                strSoilResultName = RasterUtilities.Create_Join(pSoilLayer, pLayerTable, strLayerField, pTable, strTableField, _settings);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at Copy_SoilFeatureData_toWorkfolder: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Copy_SoilFeatureData_toWorkfolder: " + ex.Message);
+            }
+        }
+
+        /// <summary>Adds a field of the given name and type to the layer's feature class.</summary>
+        private static void AddField(IFeatureClass pFeatureClass, string strName, esriFieldType pType, int iLength)
+        {
+            IField pField = new FieldClass();
+            IFieldEdit pFieldEdit = (IFieldEdit)pField;
+            pFieldEdit.Name_2 = strName;
+            pFieldEdit.Type_2 = pType;
+            pFieldEdit.Length_2 = iLength;
+            pFeatureClass.AddField(pField);
+        }
+
+        /// <summary>
+        /// Adds strWeightField to the soil layer: each feature's weight for its soil group
+        /// (strField) from DC_HG_Weight, for example "A:8;B:4", when the weights are on; 0
+        /// otherwise and for groups the weights do not name.
+        /// </summary>
+        private void addWeightCriteriaColumnDC_HG(IFeatureLayer pFeatureLayer, string strField, string strWeightField, BMPobj oBMP)
+        {
+            try
+            {
+                System.Collections.Generic.Dictionary<string, int> weights = new System.Collections.Generic.Dictionary<string, int>();
+                if (oBMP.DC_HG_Weight_State == "1" && !string.IsNullOrEmpty(oBMP.DC_HG_Weight))
+                {
+                    foreach (string strPair in oBMP.DC_HG_Weight.Split(';'))
+                    {
+                        string[] pair = strPair.Split(':');
+                        weights[pair[0].Trim().ToUpper()] = Convert.ToInt32(pair[1]);
+                    }
+                }
+
+                IFeatureClass pFeatureClass = pFeatureLayer.FeatureClass;
+                AddField(pFeatureClass, strWeightField, esriFieldType.esriFieldTypeSmallInteger, 4);
+                int iField = pFeatureClass.FindField(strField);
+                int iWeight = pFeatureClass.FindField(strWeightField);
+                IFeatureCursor pCursor = pFeatureClass.Update(null, false);
+                IFeature pFeature = pCursor.NextFeature();
+                while (pFeature != null)
+                {
+                    int iValue;
+                    weights.TryGetValue(Convert.ToString(pFeature.get_Value(iField)).Trim().ToUpper(), out iValue);
+                    pFeature.set_Value(iWeight, iValue);
+                    pCursor.UpdateFeature(pFeature);
+                    pFeature = pCursor.NextFeature();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at addWeightCriteriaColumnDC_HG: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at addWeightCriteriaColumnDC_HG: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Renames a field the way a shapefile allows: a new field of the same type takes the old
+        /// one's values, and the old field is deleted.
+        /// </summary>
+        private void updateColumnName(IFeatureLayer pFeatureLayer, string strOldName, string strNewName)
+        {
+            try
+            {
+                IFeatureClass pFeatureClass = pFeatureLayer.FeatureClass;
+                IField pOldField = pFeatureClass.Fields.get_Field(pFeatureClass.FindField(strOldName));
+                AddField(pFeatureClass, strNewName, pOldField.Type, pOldField.Length);
+                int iOld = pFeatureClass.FindField(strOldName);
+                int iNew = pFeatureClass.FindField(strNewName);
+                IFeatureCursor pCursor = pFeatureClass.Update(null, false);
+                IFeature pFeature = pCursor.NextFeature();
+                while (pFeature != null)
+                {
+                    pFeature.set_Value(iNew, pFeature.get_Value(iOld));
+                    pCursor.UpdateFeature(pFeature);
+                    pFeature = pCursor.NextFeature();
+                }
+                pFeatureClass.DeleteField(pFeatureClass.Fields.get_Field(pFeatureClass.FindField(strOldName)));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at updateColumnName: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at updateColumnName: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Adds the field strWeightField to the result: the sum of the named weight fields that the
+        /// layer holds (a missing field or an empty value counts 0).
+        /// </summary>
+        private void summarizeWeights(IFeatureLayer pFeatureLayer, string[] pArrayFilterFld)
+        {
+            try
+            {
+                IFeatureClass pFeatureClass = pFeatureLayer.FeatureClass;
+                AddField(pFeatureClass, strWeightField, esriFieldType.esriFieldTypeSmallInteger, 4);
+                int iWeight = pFeatureClass.FindField(strWeightField);
+                int[] fields = pArrayFilterFld.Select(f => pFeatureClass.FindField(f)).Where(i => i >= 0).ToArray();
+                IFeatureCursor pCursor = pFeatureClass.Update(null, false);
+                IFeature pFeature = pCursor.NextFeature();
+                while (pFeature != null)
+                {
+                    int iSum = 0;
+                    foreach (int i in fields)
+                    {
+                        object value = pFeature.get_Value(i);
+                        if (!(value is DBNull))
+                            iSum += Convert.ToInt32(value);
+                    }
+                    pFeature.set_Value(iWeight, iSum);
+                    pCursor.UpdateFeature(pFeature);
+                    pFeature = pCursor.NextFeature();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at summarizeWeights: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at summarizeWeights: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Writes the practice's result to the result folder under the layer's name, with only the
+        /// practice's name (Resource.BMP, from strResult) and the summed weight as attributes, and
+        /// puts it in the map in place of the last intersect layer, whose dataset is deleted.
+        /// Returns the new layer, or null after an error.
+        /// </summary>
+        private IFeatureLayer Clean_Layer(IFeatureLayer pFeatureLayer)
+        {
+            IMxDocument pDoc = (IMxDocument)m_application.Document;
+            IMap pMap = pDoc.FocusMap;
+            IFeatureLayer pCleanLayer = null;
+            try
+            {
+                string strName = pFeatureLayer.Name;
+                IDataset pDataset = (IDataset)pFeatureLayer.FeatureClass;
+                string strSource = pDataset.Name;
+                pDataset.Copy(strName, SitingToolUtilities.GetWorkspace(_settings.WorkingfolderParent));
+                pMap.DeleteLayer(pFeatureLayer);
+                SitingToolUtilities.Delete_Dataset_ST(_settings.WorkingfolderParent, strSource);
+
+                IFeatureClass pFeatureClass = SitingToolUtilities.OpenShapeFile(_settings.WorkingfolderParent, strName);
+                AddField(pFeatureClass, Resource.BMP, esriFieldType.esriFieldTypeString, 50);
+                for (int i = pFeatureClass.Fields.FieldCount - 1; i >= 0; i--)
+                {
+                    IField pField = pFeatureClass.Fields.get_Field(i);
+                    if (pField.Type != esriFieldType.esriFieldTypeOID && pField.Type != esriFieldType.esriFieldTypeGeometry && pField.Name != Resource.BMP && pField.Name != strWeightField)
+                        pFeatureClass.DeleteField(pField);
+                }
+
+                int iBMP = pFeatureClass.FindField(Resource.BMP);
+                IFeatureCursor pCursor = pFeatureClass.Update(null, false);
+                IFeature pFeature = pCursor.NextFeature();
+                while (pFeature != null)
+                {
+                    pFeature.set_Value(iBMP, strResult);
+                    pCursor.UpdateFeature(pFeature);
+                    pFeature = pCursor.NextFeature();
+                }
+
+                pCleanLayer = new FeatureLayer();
+                pCleanLayer.FeatureClass = pFeatureClass;
+                pCleanLayer.Name = strName;
+                pCleanLayer.Visible = true;
+                pMap.AddLayer(pCleanLayer);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at Clean_Layer: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Clean_Layer: " + ex.Message);
+            }
+            return pCleanLayer;
+        }
+
         /// <summary>
         /// Exports the selected features of pFLayer to a shapefile in the working folder,
         /// optionally dissolving them, and returns the new feature class. Errors are shown and
@@ -163,31 +564,31 @@ namespace BMPSitingTool.Forms
                 finally
                 {
                     if (pExportOp != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pExportOp);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pExportOp);
 
                     if (pFeatureClass != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatureClass);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatureClass);
 
                     if (pPrjShapeFeatureClass != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pPrjShapeFeatureClass);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPrjShapeFeatureClass);
 
                     if (pOutFeatureClassName != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pOutFeatureClassName);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutFeatureClassName);
 
                     if (pInDSName != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInDSName);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInDSName);
 
                     if (pInFCName != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInFCName);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInFCName);
 
                     if (pSourceLayer != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pSourceLayer);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pSourceLayer);
 
                     if (pOutFeatureClassDatasetName != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pOutFeatureClassDatasetName);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutFeatureClassDatasetName);
 
                     if (pWSName != null)
-                        System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWSName);
+                        ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWSName);
 
 
                 }
@@ -426,13 +827,13 @@ namespace BMPSitingTool.Forms
             finally
             {
                 if (pSlRaster != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pSlRaster);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pSlRaster);
 
                 if (pFlRaster != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFlRaster);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFlRaster);
 
                 if (pDataset != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pDataset);
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataset);
 
 
 

@@ -179,18 +179,18 @@ namespace BMPSitingTool.Utilities
             finally
             {
                 #region release resources
-                if (pWorkspaceFactory != null) Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pRasterWorkspace != null) Marshal.FinalReleaseComObject(pRasterWorkspace);
-                if (pRasterDataset != null) Marshal.FinalReleaseComObject(pRasterDataset);
-                if (pWorkspaceFactory2 != null) Marshal.FinalReleaseComObject(pWorkspaceFactory2);
-                if (pFeatureWorkspace != null) Marshal.FinalReleaseComObject(pFeatureWorkspace);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pRasterWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterWorkspace);
+                if (pRasterDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterDataset);
+                if (pWorkspaceFactory2 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory2);
+                if (pFeatureWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatureWorkspace);
 
-                if (pInDataset != null) Marshal.FinalReleaseComObject(pInDataset);
-                if (pWorkspace3 != null) Marshal.FinalReleaseComObject(pWorkspace3);
-                if (pRaster != null) Marshal.FinalReleaseComObject(pRaster);
-                if (pOutRaster != null) Marshal.FinalReleaseComObject(pOutRaster);
-                if (pRasterWorkspace2 != null) Marshal.FinalReleaseComObject(pRasterWorkspace2);
-                if (pWorkspaceFactory3 != null) Marshal.FinalReleaseComObject(pWorkspaceFactory3);
+                if (pInDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInDataset);
+                if (pWorkspace3 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspace3);
+                if (pRaster != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRaster);
+                if (pOutRaster != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutRaster);
+                if (pRasterWorkspace2 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterWorkspace2);
+                if (pWorkspaceFactory3 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory3);
 
                 #endregion
             }
@@ -308,11 +308,11 @@ namespace BMPSitingTool.Utilities
             finally
             {
                 #region release resources
-                if (pRasterWorkspace != null) Marshal.FinalReleaseComObject(pRasterWorkspace);
-                if (pWorkspaceFactory != null) Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pInDS != null) Marshal.FinalReleaseComObject(pInDS);
-                if (pRasterDataset != null) Marshal.FinalReleaseComObject(pRasterDataset);
-                if (pOutDS != null) Marshal.FinalReleaseComObject(pOutDS);
+                if (pRasterWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterWorkspace);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pInDS != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInDS);
+                if (pRasterDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterDataset);
+                if (pOutDS != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutDS);
 
                 #endregion
             }
@@ -367,10 +367,10 @@ namespace BMPSitingTool.Utilities
             finally
             {
                 #region release resources
-                if (pWorkspaceFactory != null) Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pPropertySet != null) Marshal.FinalReleaseComObject(pPropertySet);
-                if (pFeatureWorkspace != null) Marshal.FinalReleaseComObject(pFeatureWorkspace);
-                if (pWorkspace2 != null) Marshal.FinalReleaseComObject(pWorkspace2);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pPropertySet != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPropertySet);
+                if (pFeatureWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatureWorkspace);
+                if (pWorkspace2 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspace2);
                 #endregion
             }
         }
@@ -481,20 +481,20 @@ namespace BMPSitingTool.Utilities
             finally
             {
                 #region Release Resources
-                if (pWorkspaceFactory != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pPropertySet != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pPropertySet);
-                if (pFeatureWorkspace != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatureWorkspace);
-                if (pWorkspace2 != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWorkspace2);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pPropertySet != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPropertySet);
+                if (pFeatureWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatureWorkspace);
+                if (pWorkspace2 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspace2);
 
-                if (pRelationshipFactory != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pRelationshipFactory);
-                if (pMemoryRelationClass != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pMemoryRelationClass);
-                if (pGeoFeatureLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pGeoFeatureLayer);
-                if (pLayerDefinition != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLayerDefinition);
-                if (pJoinFeatureClass != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pJoinFeatureClass);
-                if (pQueryFilter != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pQueryFilter);
-                if (pFeaturelayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeaturelayer);
-                if (pDataset != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pDataset);
-                if (pInputWSName != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pInputWSName);
+                if (pRelationshipFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRelationshipFactory);
+                if (pMemoryRelationClass != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pMemoryRelationClass);
+                if (pGeoFeatureLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pGeoFeatureLayer);
+                if (pLayerDefinition != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayerDefinition);
+                if (pJoinFeatureClass != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pJoinFeatureClass);
+                if (pQueryFilter != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pQueryFilter);
+                if (pFeaturelayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeaturelayer);
+                if (pDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataset);
+                if (pInputWSName != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInputWSName);
                 #endregion
             }
             return pOutFeatureClass.AliasName + "_Join";
@@ -539,7 +539,7 @@ namespace BMPSitingTool.Utilities
             finally
             {
                 #region release resources
-                if (pRasterDS != null) Marshal.FinalReleaseComObject(pRasterDS);
+                if (pRasterDS != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterDS);
                 #endregion
             }
             return booDeleted;
@@ -583,9 +583,9 @@ namespace BMPSitingTool.Utilities
             finally
             {
                 #region release resources
-                if (pRaster != null) Marshal.FinalReleaseComObject(pRaster);
-                if (pWorkspaceFactory != null) Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pRasterWorkspace != null) Marshal.FinalReleaseComObject(pRasterWorkspace);
+                if (pRaster != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRaster);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pRasterWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterWorkspace);
                 #endregion
             }
             return pRasterDataset;
@@ -633,9 +633,9 @@ namespace BMPSitingTool.Utilities
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at OpenRasterDatasetFromDisk: " + ex.Message);
             }
             #region release resources
-            if (pWorkspaceFactory != null) Marshal.FinalReleaseComObject(pWorkspaceFactory);
-            if (pRasterWorkspace != null) Marshal.FinalReleaseComObject(pRasterWorkspace);
-            if (pRasterDataset != null) Marshal.FinalReleaseComObject(pRasterDataset);
+            if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+            if (pRasterWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterWorkspace);
+            if (pRasterDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterDataset);
             #endregion
 
             return pRasterOut;
@@ -721,9 +721,9 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pOutWS != null) Marshal.FinalReleaseComObject(pOutWS);
-                if (pWorkspaceFactory != null) Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pRaster != null) Marshal.FinalReleaseComObject(pRaster);
+                if (pOutWS != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutWS);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pRaster != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRaster);
             }
         }
 
@@ -778,11 +778,11 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pWorkspaceFactory != null) Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pWorkspace != null) Marshal.FinalReleaseComObject(pWorkspace);
-                if (pInputRaster != null) Marshal.FinalReleaseComObject(pInputRaster);
-                if (flowDirectionGrid != null) Marshal.FinalReleaseComObject(flowDirectionGrid);
-                if (flowAccumulationGrid != null) Marshal.FinalReleaseComObject(flowAccumulationGrid);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspace);
+                if (pInputRaster != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInputRaster);
+                if (flowDirectionGrid != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(flowDirectionGrid);
+                if (flowAccumulationGrid != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(flowAccumulationGrid);
             }
         }
 

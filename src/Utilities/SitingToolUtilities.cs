@@ -99,8 +99,8 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pTemplates != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pTemplates);
-                if (pDoc != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pDoc);
+                if (pTemplates != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pTemplates);
+                if (pDoc != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDoc);
             }
             return strPath;
         }
@@ -306,7 +306,7 @@ namespace BMPSitingTool.Utilities
             }
 
             // Only the last layer visited is released, after the loop.
-            if (pLyr != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLyr);
+            if (pLyr != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLyr);
 
             return layerCount;
         }
@@ -369,9 +369,9 @@ namespace BMPSitingTool.Utilities
         /// Wraps a shapefile in a new hidden layer named after its alias. Null is returned when the
         /// folder is not a shapefile workspace or the feature class does not exist.
         /// </summary>
-        public static ILayer GetFeatureLayer(string strWorkspace, string FLayerName)
+        public static IFeatureLayer GetFeatureLayer(string strWorkspace, string FLayerName)
         {
-            ILayer pLayerout = null;
+            IFeatureLayer pLayerout = null;
             IFeatureClass pFeatCls = null;
             IFeatureLayer pFeatLayr = null;
             try
@@ -392,7 +392,7 @@ namespace BMPSitingTool.Utilities
             pLayerout = pFeatLayr;
             // The feature class is released after being assigned to the layer, so callers are
             // handed a layer whose feature class reference has been finally released.
-            if (pFeatCls != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatCls);
+            if (pFeatCls != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatCls);
             return pLayerout;
         }
 
@@ -436,9 +436,9 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pWorkspctr != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWorkspctr);
-                if (pPropSet != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pPropSet);
-                if (pFeatWorkspace != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatWorkspace);
+                if (pWorkspctr != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspctr);
+                if (pPropSet != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPropSet);
+                if (pFeatWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatWorkspace);
             }
             return pStdTable;
         }
@@ -475,9 +475,9 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pWorkspaceFactory != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pPropertySet != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pPropertySet);
-                if (pFeatWorkspace != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatWorkspace);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pPropertySet != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPropertySet);
+                if (pFeatWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatWorkspace);
             }
             return pFC;
         }
@@ -515,9 +515,9 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pWorkspaceFactory != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pPropertySet != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pPropertySet);
-                if (pFeatWorkspace != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatWorkspace);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pPropertySet != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPropertySet);
+                if (pFeatWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatWorkspace);
             }
             return pFC;
         }
@@ -551,9 +551,9 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pWorkspaceFactory != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pWorkspaceFactory);
-                if (pPropertySet != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pPropertySet);
-                if (pFeatWorkspace != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatWorkspace);
+                if (pWorkspaceFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWorkspaceFactory);
+                if (pPropertySet != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pPropertySet);
+                if (pFeatWorkspace != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatWorkspace);
             }
             return pTable;
         }
@@ -619,8 +619,8 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLayer);
-                if (spatRef != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(spatRef);
+                if (pLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayer);
+                if (spatRef != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(spatRef);
             }
             return retVal;
         }
@@ -885,18 +885,18 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pDataset != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pDataset);
-                if (pStandaloneTableCol != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pStandaloneTableCol);
-                if (pTable != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pTable);
-                if (pLyrDispTable != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLyrDispTable);
-                if (pTblDispTable != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pTblDispTable);
-                if (ptable1 != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(ptable1);
-                if (ptable2 != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(ptable2);
-                if (pLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLayer);
-                if (pFeatClass != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatClass);
-                if (pJoinLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pJoinLayer);
-                if (pQF != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pQF);
-                if (pDataset != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pDataset);
+                if (pDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataset);
+                if (pStandaloneTableCol != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pStandaloneTableCol);
+                if (pTable != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pTable);
+                if (pLyrDispTable != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLyrDispTable);
+                if (pTblDispTable != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pTblDispTable);
+                if (ptable1 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(ptable1);
+                if (ptable2 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(ptable2);
+                if (pLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayer);
+                if (pFeatClass != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatClass);
+                if (pJoinLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pJoinLayer);
+                if (pQF != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pQF);
+                if (pDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataset);
             }
             return retVal;
         }
@@ -933,10 +933,10 @@ namespace BMPSitingTool.Utilities
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at GetSpatialReferenceForLayer: " + ex.Message);
             }
 
-            if (pFeatLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatLayer);
-            if (pRasterLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pRasterLayer);
-            if (pGeoDataset != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pGeoDataset);
-            if (pRasterProps != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pRasterProps);
+            if (pFeatLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatLayer);
+            if (pRasterLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterLayer);
+            if (pGeoDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pGeoDataset);
+            if (pRasterProps != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterProps);
 
             return spatRef;
         }
@@ -968,7 +968,7 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pLayerHandle != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pLayerHandle);
+                if (pLayerHandle != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayerHandle);
             }
             return retVal;
         }
@@ -1006,8 +1006,8 @@ namespace BMPSitingTool.Utilities
             }
             // The layer passed in is finally released here, and Copy_RasterData_toCachefolder
             // releases the same object again in its finally block.
-            if (pRasterLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pRasterLayer);
-            if (dsName != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(dsName);
+            if (pRasterLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterLayer);
+            if (dsName != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(dsName);
         }
 
         private static void RemoveRasterLayer(string strRaster, string path, IMap pMap)
@@ -1041,8 +1041,8 @@ namespace BMPSitingTool.Utilities
                 MessageBox.Show("Error at RemoveRasterLayer: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at RemoveRasterLayer: " + ex.Message);
             }
-            if (pDataLayer != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pDataLayer);
-            if (dsName != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(dsName);
+            if (pDataLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataLayer);
+            if (dsName != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(dsName);
         }
 
         /// <summary>
@@ -1069,7 +1069,7 @@ namespace BMPSitingTool.Utilities
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Delete_Dataset_ST: " + ex.Message);
             }
 
-            if (pFeatCls != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pFeatCls);
+            if (pFeatCls != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatCls);
         }
 
         /// <summary>
@@ -1095,7 +1095,7 @@ namespace BMPSitingTool.Utilities
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Delete_Table: " + ex.Message);
             }
 
-            if (pTable != null) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(pTable);
+            if (pTable != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pTable);
         }
 
         /// <summary>
@@ -1276,6 +1276,51 @@ namespace BMPSitingTool.Utilities
             catch { isNum = false; }
 
             return isNum;
+        }
+
+        /// <summary>
+        /// Renders the layer by the unique combinations of the ';'-separated fields (the composite's
+        /// practice fields), one solid fill of its own colour per combination, under the heading.
+        /// </summary>
+        public static void RenderUniqueValueFillSymbol_ST(IFeatureLayer pFeatLyr, string strFields, string strHeading)
+        {
+            try
+            {
+                System.Drawing.Color[] colors = { System.Drawing.Color.Lime, System.Drawing.Color.Orange, System.Drawing.Color.DodgerBlue, System.Drawing.Color.Gold, System.Drawing.Color.Orchid, System.Drawing.Color.Turquoise, System.Drawing.Color.Tomato, System.Drawing.Color.YellowGreen };
+                string[] fields = strFields.Split(';');
+                ESRI.ArcGIS.Carto.IUniqueValueRenderer pRender = new ESRI.ArcGIS.Carto.UniqueValueRendererClass();
+                pRender.FieldCount = fields.Length;
+                for (int i = 0; i < fields.Length; i++)
+                    pRender.set_Field(i, fields[i]);
+                pRender.FieldDelimiter = ", ";
+
+                ITable pTable = (ITable)pFeatLyr.FeatureClass;
+                int[] indexes = Array.ConvertAll(fields, f => pTable.FindField(f));
+                List<string> values = new List<string>();
+                ICursor pCursor = pTable.Search(null, false);
+                IRow pRow = pCursor.NextRow();
+                while (pRow != null)
+                {
+                    string strValue = string.Join(pRender.FieldDelimiter, Array.ConvertAll(indexes, i => Convert.ToString(pRow.get_Value(i))));
+                    if (!values.Contains(strValue))
+                    {
+                        ESRI.ArcGIS.Display.IRgbColor pColor = new ESRI.ArcGIS.Display.RgbColor();
+                        pColor.RGB = System.Drawing.ColorTranslator.ToOle(colors[values.Count % colors.Length]);
+                        ESRI.ArcGIS.Display.ISimpleFillSymbol pFillSym = new ESRI.ArcGIS.Display.SimpleFillSymbol();
+                        pFillSym.Color = pColor;
+                        pFillSym.Style = ESRI.ArcGIS.Display.esriSimpleFillStyle.esriSFSSolid;
+                        pRender.AddValue(strValue, strHeading, (ESRI.ArcGIS.Display.ISymbol)pFillSym);
+                        values.Add(strValue);
+                    }
+                    pRow = pCursor.NextRow();
+                }
+                ((IGeoFeatureLayer)pFeatLyr).Renderer = (IFeatureRenderer)pRender;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error at RenderUniqueValueFillSymbol_ST: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at RenderUniqueValueFillSymbol_ST: " + ex.Message);
+            }
         }
 
         /// <summary>
