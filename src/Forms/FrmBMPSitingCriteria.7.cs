@@ -134,7 +134,11 @@ namespace BMPSitingTool.Forms
                 strBMPType = GetBMPLayerNameFromTypeName(item.ToString());
                 pFeatureLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(strBMPType + Convert.ToString(SitingToolGlobal.appCount), pMap);
                 if (pFeatureLayer != null) 
+                {
+                    // As for the composite, the layer goes before the split replaces its shapefile.
+                    pMap.DeleteLayer(pFeatureLayer);
                     Multipart_to_SinglePart(pFeatureLayer.Name);               
+                }
             }
 
             AdjustProgressBar(progress);
@@ -351,8 +355,8 @@ namespace BMPSitingTool.Forms
         }	
 
         /// <summary>
-        /// Hides every map layer whose name is not in pcolResult. A null list leaves the map
-        /// unchanged.
+        /// Hides every map layer that is not one of this run's results, whose names are those in
+        /// pcolResult followed by the run number. A null list leaves the map unchanged.
         /// </summary>
         private void Turn_Off_Layers(System.Collections.ArrayList pcolResult)
         {
@@ -368,7 +372,7 @@ namespace BMPSitingTool.Forms
                 for (lngMapIndex = 0; lngMapIndex <= pMap.LayerCount - 1; lngMapIndex++)
                 {
                     //Turn off specified layer.
-                   if (!pcolResult.Contains(pMap.get_Layer(lngMapIndex).Name))
+                   if (!pcolResult.Cast<object>().Any(r => r + Convert.ToString(SitingToolGlobal.appCount) == pMap.get_Layer(lngMapIndex).Name))
                     {
                         pMap.get_Layer(lngMapIndex).Visible = false;
                     }

@@ -96,7 +96,9 @@ namespace ESRI.ArcGIS.Carto
         public void SelectFeatures(IQueryFilter filter, esriSelectionResultEnum method, bool justOne)
         {
             if (method == esriSelectionResultEnum.esriSelectionResultNew) m_selection.Oids.Clear();
-            foreach (Row r in ((Table)m_featureClass).Select(filter))
+            var data = (Table)m_featureClass;
+            var inLayer = new HashSet<Row>(data.Select(new QueryFilter { WhereClause = DefinitionExpression }));
+            foreach (Row r in data.Select(filter).Where(inLayer.Contains))
             {
                 m_selection.Oids.Add(r.OID);
                 if (justOne) break;

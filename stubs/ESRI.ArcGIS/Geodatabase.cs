@@ -312,6 +312,8 @@ namespace ESRI.ArcGIS.Geodatabase
         internal string DatasetName;
         internal readonly List<Field> FieldList = new List<Field>();
         internal readonly List<Row> RowList = new List<Row>();
+        /// <summary>The files' time and size when this object last read or wrote them.</summary>
+        internal string Stamp;
         private int m_generation;
 
         internal Table(string folder, string name)
@@ -346,6 +348,7 @@ namespace ESRI.ArcGIS.Geodatabase
             if (Folder == null) return;
             if (IsMemory) { Geodatabase.Store.Memory[DatasetName] = this; return; }
             Geodatabase.Store.Write(this);
+            Geodatabase.Store.Opened(this);
         }
 
         /// <summary>Makes this a new dataset: whatever stood under its name goes.</summary>
@@ -468,6 +471,7 @@ namespace ESRI.ArcGIS.Geodatabase
             DatasetName = name;
             Geodatabase.Store.Bump(Key);
             Loaded();
+            Geodatabase.Store.Opened(this);
         }
 
         /// <summary>An unsaved copy of this dataset under another folder and name.</summary>

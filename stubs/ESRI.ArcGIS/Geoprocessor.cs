@@ -80,6 +80,7 @@ namespace ESRI.ArcGIS.DataManagementTools
         public string ToolName { get { return "MakeFeatureLayer"; } }
         public object in_features { get; set; }
         public object out_layer { get; set; }
+        public object where_clause { get; set; }
     }
 
     public class SelectLayerByAttribute : IGPProcess

@@ -23,6 +23,7 @@ namespace ESRI.ArcGIS.Geodatabase
         /// <summary>Bumped whenever a dataset is deleted or made anew, so older layers on it go invalid.</summary>
         private static readonly Dictionary<string, int> s_generation = new Dictionary<string, int>();
         private static readonly List<Table> s_dirty = new List<Table>();
+        private static readonly Dictionary<string, Table> s_open = new Dictionary<string, Table>();
 
         /// <summary>A path with either kind of separator, in this system's form.</summary>
         internal static string Norm(string path)
@@ -132,15 +133,34 @@ namespace ESRI.ArcGIS.Geodatabase
             name = StripExt(name);
             if (IsMemory(folder))
             {
-                Table t;
-                if (!Memory.TryGetValue(name, out t)) throw new ArgumentException("Dataset " + name + " does not exist in in_memory.");
-                return t;
+                Table m;
+                if (!Memory.TryGetValue(name, out m)) throw new ArgumentException("Dataset " + name + " does not exist in in_memory.");
+                return m;
             }
+            // Like a workspace, the store hands out one object per dataset, so that every holder
+            // sees the edits of the others; a dataset changed on disk since is read again.
+            Table open;
+            if (s_open.TryGetValue(Key(folder, name), out open) && open.Exists && open.Stamp == Stamp(open)) return open;
             string shp = Find(folder, name + ".shp");
-            if (shp != null) return LoadShapefile(folder, shp);
-            string dbf = Find(folder, name + ".dbf");
-            if (dbf != null) return LoadDbf(folder, dbf);
-            throw new FileNotFoundException("Dataset " + name + " does not exist in " + folder + ".");
+            Table t = shp != null ? LoadShapefile(folder, shp) : null;
+            string dbf = t == null ? Find(folder, name + ".dbf") : null;
+            if (dbf != null) t = LoadDbf(folder, dbf);
+            if (t == null) throw new FileNotFoundException("Dataset " + name + " does not exist in " + folder + ".");
+            Opened(t);
+            return t;
+        }
+
+        /// <summary>Records a dataset as the one open object on its files, as they now stand.</summary>
+        internal static void Opened(Table t)
+        {
+            t.Stamp = Stamp(t);
+            s_open[t.Key] = t;
+        }
+
+        private static string Stamp(Table t)
+        {
+            var file = new FileInfo(Find(t.Folder, t.DatasetName + (t is FeatureClass ? ".shp" : ".dbf")) ?? "/");
+            return file.Exists ? file.LastWriteTimeUtc.Ticks + "/" + file.Length : null;
         }
 
         private static FeatureClass LoadShapefile(string folder, string shp)
