@@ -128,7 +128,6 @@ namespace ESRI.ArcGIS.Carto
         public void AddField(IField field) { Data.AddField(field); }
         public void DeleteField(IField field) { Data.DeleteField(field); }
         public int FindField(string name) { return Data.FindField(name); }
-        public int RowCount(IQueryFilter queryFilter) { return Data.RowCount(queryFilter); }
 
         string IDataset.Name { get { return ((IDataset)m_featureClass).Name; } }
         public string BrowseName { get { return ((IDataset)m_featureClass).BrowseName; } }

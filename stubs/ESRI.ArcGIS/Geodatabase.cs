@@ -81,7 +81,6 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IRow
     {
         IFields Fields { get; }
-        int OID { get; }
         object get_Value(int index);
         void set_Value(int index, object value);
         void Store();
@@ -100,7 +99,7 @@ namespace ESRI.ArcGIS.Geodatabase
         internal Row(Table owner, object[] values) { Owner = owner; Values = values; }
 
         public IFields Fields { get { return Owner.Fields; } }
-        public int OID { get { return Convert.ToInt32(Values[0]); } }
+        internal int OID { get { return Convert.ToInt32(Values[0]); } }
         internal Nts.Geometry Geometry
         {
             get { var fc = Owner as FeatureClass; return fc == null ? null : Values[fc.ShapeIndex] as Nts.Geometry; }
@@ -141,15 +140,12 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface ICursor
     {
         IRow NextRow();
-        void UpdateRow(IRow row);
-        void DeleteRow();
     }
 
     public interface IFeatureCursor
     {
         IFeature NextFeature();
         void UpdateFeature(IFeature feature);
-        void DeleteFeature();
     }
 
     /// <summary>Walks the rows a filter picked; edits are written once the walk is done.</summary>
@@ -169,14 +165,7 @@ namespace ESRI.ArcGIS.Geodatabase
         }
 
         public IFeature NextFeature() { return (IFeature)NextRow(); }
-        public void UpdateRow(IRow row) { Geodatabase.Store.MarkDirty(m_table); }
-        public void UpdateFeature(IFeature feature) { UpdateRow(feature); }
-        public void DeleteRow()
-        {
-            m_table.RowList.Remove(m_rows[m_pos]);
-            Geodatabase.Store.MarkDirty(m_table);
-        }
-        public void DeleteFeature() { DeleteRow(); }
+        public void UpdateFeature(IFeature feature) { Geodatabase.Store.MarkDirty(m_table); }
     }
 
     public interface IQueryFilter
@@ -286,7 +275,6 @@ namespace ESRI.ArcGIS.Geodatabase
         void AddField(IField field);
         void DeleteField(IField field);
         int FindField(string name);
-        int RowCount(IQueryFilter queryFilter);
     }
 
     public interface IFeatureClass : IObjectClass
@@ -382,7 +370,6 @@ namespace ESRI.ArcGIS.Geodatabase
         public int FindField(string name) { return Fields.FindField(name); }
         public ICursor Search(IQueryFilter queryFilter, bool recycling) { return new Cursor(this, Select(queryFilter)); }
         public ICursor Update(IQueryFilter queryFilter, bool recycling) { return new Cursor(this, Select(queryFilter)); }
-        public int RowCount(IQueryFilter queryFilter) { return Select(queryFilter).Count; }
 
         public void DeleteSearchedRows(IQueryFilter queryFilter)
         {

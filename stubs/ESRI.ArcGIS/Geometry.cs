@@ -29,11 +29,7 @@ namespace ESRI.ArcGIS.Geometry
         esriDecimalDegrees = 12
     }
 
-    public interface IGeometry
-    {
-        esriGeometryType GeometryType { get; }
-        IEnvelope Envelope { get; }
-    }
+    public interface IGeometry { }
 
     public interface IPoint : IGeometry
     {
@@ -75,14 +71,6 @@ namespace ESRI.ArcGIS.Geometry
     {
         internal static readonly Nts.GeometryFactory Factory = new Nts.GeometryFactory();
 
-        internal static esriGeometryType TypeOf(Nts.Geometry g)
-        {
-            if (g is Nts.IPolygonal) return esriGeometryType.esriGeometryPolygon;
-            if (g is Nts.ILineal) return esriGeometryType.esriGeometryPolyline;
-            if (g is Nts.IPuntal) return esriGeometryType.esriGeometryPoint;
-            return esriGeometryType.esriGeometryNull;
-        }
-
         internal static Envelope EnvelopeOf(Nts.Envelope e)
         {
             return e == null || e.IsNull ? new Envelope() : new Envelope { XMin = e.MinX, YMin = e.MinY, XMax = e.MaxX, YMax = e.MaxY };
@@ -108,16 +96,12 @@ namespace ESRI.ArcGIS.Geometry
     {
         internal Shape(Nts.Geometry geometry) { Geometry = geometry; }
         internal Nts.Geometry Geometry { get; private set; }
-        public esriGeometryType GeometryType { get { return Geo.TypeOf(Geometry); } }
-        public IEnvelope Envelope { get { return Geo.EnvelopeOf(Geometry.EnvelopeInternal); } }
     }
 
     public class Point : IPoint, IPnt
     {
         public double X { get; set; }
         public double Y { get; set; }
-        public esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPoint; } }
-        public IEnvelope Envelope { get { return new Envelope { XMin = X, XMax = X, YMin = Y, YMax = Y }; } }
     }
 
     public class Envelope : IEnvelope
@@ -126,8 +110,6 @@ namespace ESRI.ArcGIS.Geometry
         public double YMin { get; set; }
         public double XMax { get; set; }
         public double YMax { get; set; }
-        public esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPolygon; } }
-        IEnvelope IGeometry.Envelope { get { return this; } }
     }
 
     /// <summary>A polygon built vertex by vertex; Close ends the ring.</summary>
@@ -145,9 +127,6 @@ namespace ESRI.ArcGIS.Geometry
             if (m_points.Count > 0 && !m_points[0].Equals2D(m_points[m_points.Count - 1]))
                 m_points.Add(m_points[0].Copy());
         }
-
-        public esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPolygon; } }
-        public IEnvelope Envelope { get { return Geo.EnvelopeOf(ToNts().EnvelopeInternal); } }
 
         internal Nts.Geometry ToNts()
         {

@@ -34,7 +34,6 @@ namespace ESRI.ArcGIS.AnalysisTools
         public object in_features { get; set; }
         public object out_feature_class { get; set; }
         public object buffer_distance_or_field { get; set; }
-        public object dissolve_option { get; set; }
     }
 
     public class Union : IGPProcess
@@ -88,7 +87,6 @@ namespace ESRI.ArcGIS.DataManagementTools
         public string ToolName { get { return "SelectLayerByAttribute"; } }
         public object in_layer_or_view { get; set; }
         public object out_layer_or_view { get; set; }
-        public object selection_type { get; set; }
         public object where_clause { get; set; }
     }
 

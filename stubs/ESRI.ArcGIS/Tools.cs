@@ -55,11 +55,8 @@ namespace ESRI.ArcGIS.Geoprocessor
             double distance = Number(tool.buffer_distance_or_field);
             var attributes = Attributes(input);
             FeatureClass output = Output(gp, tool.out_feature_class, esriGeometryType.esriGeometryPolygon, input.Prj, attributes.Select(i => input.FieldList[i]).Concat(new[] { new Field("BUFF_DIST", esriFieldType.esriFieldTypeDouble, 19) }));
-            var buffers = input.RowList.Where(r => r.Geometry != null).Select(r => new { Row = r, Shape = r.Geometry.Buffer(distance) }).ToList();
-            if (string.Equals(Convert.ToString(tool.dissolve_option), "ALL", StringComparison.OrdinalIgnoreCase))
-                Add(output, UnionAll(buffers.Select(b => b.Shape)), new object[attributes.Count + 1]);
-            else
-                foreach (var b in buffers) Add(output, b.Shape, attributes.Select(i => b.Row.Values[i]).Concat(new object[] { distance }).ToArray());
+            foreach (Row r in input.RowList.Where(r => r.Geometry != null))
+                Add(output, r.Geometry.Buffer(distance), attributes.Select(i => r.Values[i]).Concat(new object[] { distance }).ToArray());
             Finish(output);
         }
 
@@ -161,9 +158,7 @@ namespace ESRI.ArcGIS.Geoprocessor
         private static void SelectLayerByAttribute(SelectLayerByAttribute tool)
         {
             FeatureLayer layer = Layer(Convert.ToString(tool.in_layer_or_view));
-            string type = Convert.ToString(tool.selection_type);
-            var method = string.Equals(type, "ADD_TO_SELECTION", StringComparison.OrdinalIgnoreCase) ? esriSelectionResultEnum.esriSelectionResultAdd : esriSelectionResultEnum.esriSelectionResultNew;
-            layer.SelectFeatures(new QueryFilter { WhereClause = Convert.ToString(tool.where_clause) }, method, false);
+            layer.SelectFeatures(new QueryFilter { WhereClause = Convert.ToString(tool.where_clause) }, esriSelectionResultEnum.esriSelectionResultNew, false);
         }
 
         /// <summary>Deletes a layer's selected features (all its features when none is selected).</summary>
