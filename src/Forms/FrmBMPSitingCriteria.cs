@@ -76,6 +76,7 @@ namespace BMPSitingTool.Forms
         {
             try
             {
+                Store_Criteria(strShownBMP);
                 SitingToolGlobal.appCount++;
                 System.Collections.ArrayList pcolResult = new System.Collections.ArrayList();
                 Generate_Selected_BMPs(ref pcolResult);
@@ -427,6 +428,266 @@ namespace BMPSitingTool.Forms
             return pCleanLayer;
         }
 
+        /// <summary>The practice whose criteria the controls show.</summary>
+        private string strShownBMP;
+
+        /// <summary>
+        /// The checks are enabled by the inputs the settings hold, and the first selected practice
+        /// is shown.
+        /// </summary>
+        private void FrmBMPSitingCriteria_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                chkDA.Enabled = !string.IsNullOrEmpty(_settings.DEMdata);
+                chkDS.Enabled = !string.IsNullOrEmpty(_settings.DEMdata);
+                chkIMP.Enabled = !string.IsNullOrEmpty(_settings.Imperviousdata);
+                chkHG.Enabled = !string.IsNullOrEmpty(_settings.Soildata);
+                chkWT.Enabled = !string.IsNullOrEmpty(_settings.WTdata);
+                chkRB.Enabled = !string.IsNullOrEmpty(_settings.Roaddata);
+                chkSB.Enabled = !string.IsNullOrEmpty(_settings.Streamdata);
+                chkBB.Enabled = !string.IsNullOrEmpty(_settings.Landusedata);
+                chkLO.Enabled = !string.IsNullOrEmpty(_settings.Landownerdata);
+                chkRLU.Enabled = !string.IsNullOrEmpty(_settings.RasterLanduseData);
+
+                cmbBMPType.Items.Clear();
+                foreach (string strBMP in _selectedBMPType.SelectedBMP)
+                    cmbBMPType.Items.Add(strBMP);
+                // Selecting raises SelectedIndexChanged, which shows the practice.
+                if (cmbBMPType.Items.Count > 0)
+                    cmbBMPType.SelectedIndex = 0;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at FrmBMPSitingCriteria_Load: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at FrmBMPSitingCriteria_Load: " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the edits of the practice being left in its BMPobj (in memory only; Save writes
+        /// the file) and shows the chosen one.
+        /// </summary>
+        private void cmbBMPType_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                Store_Criteria(strShownBMP);
+                strShownBMP = Convert.ToString(cmbBMPType.SelectedItem);
+                Show_Criteria(strShownBMP);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at cmbBMPType_SelectedIndexChanged: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at cmbBMPType_SelectedIndexChanged: " + ex.Message);
+            }
+        }
+
+        /// <summary>Fills the controls from the practice's criteria.</summary>
+        private void Show_Criteria(string strBMPType)
+        {
+            BMPobj oBMP = _bMPCriteria.GetOneBMP(strBMPType);
+            chkDA.Checked = oBMP.DC_DA_State == "1";
+            chkDS.Checked = oBMP.DC_DS_State == "1";
+            chkIMP.Checked = oBMP.DC_IMP_State == "1";
+            chkHG.Checked = oBMP.DC_HG_State == "1";
+            chkWT.Checked = oBMP.DC_WT_State == "1";
+            chkRB.Checked = oBMP.DC_RB_State == "1";
+            chkSB.Checked = oBMP.DC_SB_State == "1";
+            chkBB.Checked = oBMP.DC_BB_State == "1";
+            chkLO.Checked = oBMP.DC_LO_State == "1";
+            chkRLU.Checked = oBMP.DC_RLU_State == "1";
+
+            txtDC_DA.Text = oBMP.DC_DA;
+            txtDC_DS.Text = oBMP.DC_DS;
+            txtDC_IMP.Text = oBMP.DC_IMP;
+            txtDC_HG.Text = oBMP.DC_HG;
+            txtDC_WT.Text = oBMP.DC_WT;
+            txtDC_RB.Text = oBMP.DC_RB;
+            txtDC_SB.Text = oBMP.DC_SB;
+            txtDC_BB.Text = oBMP.DC_BB;
+            // An index that is not in the list shows no ownership; Store_Criteria then keeps it,
+            // and Check_Criteria reports it.
+            int iLO;
+            cmbDC_LO.SelectedIndex = int.TryParse(oBMP.DC_LO, out iLO) && iLO >= 0 && iLO < cmbDC_LO.Items.Count ? iLO : -1;
+
+            CriteriaStored_DS_Visible = oBMP.DC_DS_Weight_State == "1";
+            OpenCriteriaWeight_DS_Visible = oBMP.DC_DS_Weight_State != "1";
+            CriteriaStored_HG_Visible = oBMP.DC_HG_Weight_State == "1";
+            OpenCriteriaWeight_HG_Visible = oBMP.DC_HG_Weight_State != "1";
+        }
+
+        /// <summary>
+        /// Writes the controls into the practice's BMPobj. Does nothing when no practice of that
+        /// name is in the criteria (before the first one is shown).
+        /// </summary>
+        private void Store_Criteria(string strBMPType)
+        {
+            BMPobj oBMP = _bMPCriteria.GetOneBMP(strBMPType);
+            if (oBMP == null)
+                return;
+            oBMP.DC_DA_State = chkDA.Checked ? "1" : "0";
+            oBMP.DC_DS_State = chkDS.Checked ? "1" : "0";
+            oBMP.DC_IMP_State = chkIMP.Checked ? "1" : "0";
+            oBMP.DC_HG_State = chkHG.Checked ? "1" : "0";
+            oBMP.DC_WT_State = chkWT.Checked ? "1" : "0";
+            oBMP.DC_RB_State = chkRB.Checked ? "1" : "0";
+            oBMP.DC_SB_State = chkSB.Checked ? "1" : "0";
+            oBMP.DC_BB_State = chkBB.Checked ? "1" : "0";
+            oBMP.DC_LO_State = chkLO.Checked ? "1" : "0";
+            oBMP.DC_RLU_State = chkRLU.Checked ? "1" : "0";
+
+            oBMP.DC_DA = txtDC_DA.Text;
+            oBMP.DC_DS = txtDC_DS.Text;
+            oBMP.DC_IMP = txtDC_IMP.Text;
+            oBMP.DC_HG = txtDC_HG.Text;
+            oBMP.DC_WT = txtDC_WT.Text;
+            oBMP.DC_RB = txtDC_RB.Text;
+            oBMP.DC_SB = txtDC_SB.Text;
+            oBMP.DC_BB = txtDC_BB.Text;
+            if (cmbDC_LO.SelectedIndex >= 0)
+                oBMP.DC_LO = Convert.ToString(cmbDC_LO.SelectedIndex);
+        }
+
+        /// <summary>
+        /// Checks the values of the practice's criteria that are on, in the forms the run reads
+        /// them: "&gt;n" or "&lt;n", for the buffers also a band "a-b"; for HG a soil group or a
+        /// range of groups such as "A-D"; for LO an index of cmbDC_LO's items. The first bad value
+        /// is reported.
+        /// </summary>
+        private bool Check_Criteria(string strBMPType)
+        {
+            try
+            {
+                BMPobj oBMP = _bMPCriteria.GetOneBMP(strBMPType);
+                string[] names = { "drainage area", "slope", "impervious", "water table depth", "road buffer", "stream buffer", "building buffer" };
+                string[] states = { oBMP.DC_DA_State, oBMP.DC_DS_State, oBMP.DC_IMP_State, oBMP.DC_WT_State, oBMP.DC_RB_State, oBMP.DC_SB_State, oBMP.DC_BB_State };
+                string[] values = { oBMP.DC_DA, oBMP.DC_DS, oBMP.DC_IMP, oBMP.DC_WT, oBMP.DC_RB, oBMP.DC_SB, oBMP.DC_BB };
+                bool[] canBeRange = { false, false, false, false, true, true, true };
+                for (int i = 0; i < states.Length; i++)
+                {
+                    if (states[i] == "1" && (string.IsNullOrEmpty(values[i]) || !Check_Expression(values[i], canBeRange[i])))
+                        return Refuse_Criterion(strBMPType, names[i], values[i]);
+                }
+
+                // Get_Soil_Groups matches capital letters only, and a range whose end comes before
+                // its start would run on to Z.
+                string strHG = oBMP.DC_HG ?? "";
+                if (oBMP.DC_HG_State == "1" && (!System.Text.RegularExpressions.Regex.IsMatch(strHG, @"^[A-Z](-[A-Z])?\z") || strHG[strHG.Length - 1] < strHG[0]))
+                    return Refuse_Criterion(strBMPType, "hydrologic soil group", oBMP.DC_HG);
+
+                int iLO;
+                if (oBMP.DC_LO_State == "1" && !(int.TryParse(oBMP.DC_LO, out iLO) && iLO >= 0 && iLO < cmbDC_LO.Items.Count))
+                    return Refuse_Criterion(strBMPType, "land ownership", oBMP.DC_LO);
+
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at Check_Criteria: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Check_Criteria: " + ex.Message);
+                return false;
+            }
+        }
+
+        private bool Refuse_Criterion(string strBMPType, string strCriterion, string strValue)
+        {
+            MessageBox.Show(this, "The " + strCriterion + " criterion of " + strBMPType + " is not valid: \"" + strValue + "\".", Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            return false;
+        }
+
+        /// <summary>
+        /// Saves every practice's criteria, with the edits of the shown one, once the shown one's
+        /// values pass the check.
+        /// </summary>
+        private void cmdSave_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Store_Criteria(strShownBMP);
+                if (!Check_Criteria(strShownBMP))
+                    return;
+                _bMPCriteria.SaveBMPCriteria(_bMPCriteria.SitingToolCriteriaFile);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at cmdSave_Click: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at cmdSave_Click: " + ex.Message);
+            }
+        }
+
+        private void cmdClose_Click(object sender, EventArgs e)
+        {
+            this.Close();
+        }
+
+        public bool CriteriaStored_DS_Visible
+        {
+            get { return lnkCriteriaStored_DS.Visible; }
+            set { lnkCriteriaStored_DS.Visible = value; }
+        }
+
+        public bool OpenCriteriaWeight_DS_Visible
+        {
+            get { return cmdOpenCriteriaWeight_DS.Visible; }
+            set { cmdOpenCriteriaWeight_DS.Visible = value; }
+        }
+
+        public bool CriteriaStored_HG_Visible
+        {
+            get { return lnkCriteriaStored_HG.Visible; }
+            set { lnkCriteriaStored_HG.Visible = value; }
+        }
+
+        public bool OpenCriteriaWeight_HG_Visible
+        {
+            get { return cmdOpenCriteriaWeight_HG.Visible; }
+            set { cmdOpenCriteriaWeight_HG.Visible = value; }
+        }
+
+        private void cmdOpenCriteriaWeight_DS_Click(object sender, EventArgs e)
+        {
+            Open_Criteria_Weight(false);
+        }
+
+        private void lnkCriteriaStored_DS_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            Open_Criteria_Weight(false);
+        }
+
+        private void cmdOpenCriteriaWeight_HG_Click(object sender, EventArgs e)
+        {
+            Open_Criteria_Weight(true);
+        }
+
+        private void lnkCriteriaStored_HG_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
+        {
+            Open_Criteria_Weight(true);
+        }
+
+        /// <summary>
+        /// Opens the slope (bIsHSG false) or soil group weights of the shown practice. The dialog
+        /// writes them into the practice's BMPobj and sets the link and button shown here.
+        /// </summary>
+        private void Open_Criteria_Weight(bool bIsHSG)
+        {
+            try
+            {
+                using (FrmWeightCriteria frmWeightCriteria = new FrmWeightCriteria(this))
+                {
+                    frmWeightCriteria.IsHSG = bIsHSG;
+                    frmWeightCriteria.BMPType = strShownBMP;
+                    frmWeightCriteria.BMPCriteria = _bMPCriteria;
+                    frmWeightCriteria.ShowDialog(this);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, "Error at Open_Criteria_Weight: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Open_Criteria_Weight: " + ex.Message);
+            }
+        }
+
         /// <summary>
         /// Exports the selected features of pFLayer to a shapefile in the working folder,
         /// optionally dissolving them, and returns the new feature class. Errors are shown and
@@ -634,6 +895,9 @@ namespace BMPSitingTool.Forms
                     ESRI.ArcGIS.DataManagementTools.MakeFeatureLayer pMakeFeLayer = new ESRI.ArcGIS.DataManagementTools.MakeFeatureLayer();
                     pMakeFeLayer.in_features = Settings.WorkingfolderParent + "\\" + strExportName + Resource.ShapeFileExt;
                     pMakeFeLayer.out_layer = Resource.TempLayer; ;
+                    // The layer holds only the matching features, so that Delete Features, which
+                    // takes every feature of a layer without a selection, deletes none when none match.
+                    pMakeFeLayer.where_clause = whereClause;
                     gp.Execute(pMakeFeLayer, null);                     
 
 
