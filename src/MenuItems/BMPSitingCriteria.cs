@@ -212,6 +212,8 @@ namespace BMPSitingTool.MenuItems
                         MessageBox.Show(
                             "Spatial analyst not exist.", Resource.BMPSitingTitle,
                             MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                        // The form that was not shown goes, so that the next click checks again.
+                        m_frmBMPSitingCriteria.Dispose();
                     }
                 }
                 catch (Exception ex)

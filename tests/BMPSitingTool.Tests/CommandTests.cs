@@ -163,9 +163,10 @@ namespace BMPSitingTool.Tests
             Assert.True(command.Enabled);
 
             var forms = new List<Form>();
-            var messages = TestSupport.Run(() => command.OnClick(), forms.Add);
+            var messages = TestSupport.Run(() => { command.OnClick(); command.OnClick(); }, forms.Add);
 
-            Assert.Equal(new[] { "Spatial analyst not exist." }, messages);
+            // Each click asks for the licence again.
+            Assert.Equal(new[] { "Spatial analyst not exist.", "Spatial analyst not exist." }, messages);
             Assert.Empty(forms);
         }
     }
