@@ -96,9 +96,8 @@ namespace ESRI.ArcGIS.Carto
         public void SelectFeatures(IQueryFilter filter, esriSelectionResultEnum method, bool justOne)
         {
             if (method == esriSelectionResultEnum.esriSelectionResultNew) m_selection.Oids.Clear();
-            var data = (Table)m_featureClass;
-            var inLayer = new HashSet<Row>(data.Select(new QueryFilter { WhereClause = DefinitionExpression }));
-            foreach (Row r in data.Select(filter).Where(inLayer.Contains))
+            var inLayer = Features();
+            foreach (Row r in ((Table)m_featureClass).Select(filter).Where(inLayer.Contains))
             {
                 m_selection.Oids.Add(r.OID);
                 if (justOne) break;
@@ -106,6 +105,12 @@ namespace ESRI.ArcGIS.Carto
         }
 
         internal void ClearSelection() { m_selection.Oids.Clear(); }
+
+        /// <summary>The features of the class that the layer's definition query admits.</summary>
+        internal HashSet<Row> Features()
+        {
+            return new HashSet<Row>(((Table)m_featureClass).Select(new QueryFilter { WhereClause = DefinitionExpression }));
+        }
 
         public IName DataSourceName { get { return ((IDataset)m_featureClass).FullName; } }
         public ITable DisplayTable { get { return Data; } }

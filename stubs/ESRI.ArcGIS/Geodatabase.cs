@@ -717,8 +717,7 @@ namespace ESRI.ArcGIS.GeoDatabaseUI
             IEnumerable<Row> rows = source.Select(filter);
             var set = selection as SelectionSet;
             if (set != null) rows = rows.Where(r => set.Oids.Contains(r.OID));
-            Table target = source.CopyTo(folder, output.Name);
-            target.RowList.Clear();
+            Table target = source is FeatureClass ? ((FeatureClass)source).Empty(folder, output.Name) : new Table(folder, output.Name);
             var kept = new List<int>();
             var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             var fields = new List<Field>();

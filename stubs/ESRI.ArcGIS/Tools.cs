@@ -168,10 +168,10 @@ namespace ESRI.ArcGIS.Geoprocessor
             FeatureLayer layer = Layer(name);
             FeatureClass data = layer != null ? (FeatureClass)layer.FeatureClass : Input(gp, name);
             var selected = layer == null ? new HashSet<int>() : ((SelectionSet)layer.SelectionSet).Oids;
-            var inLayer = new HashSet<Row>(data.Select(new QueryFilter { WhereClause = layer == null ? null : layer.DefinitionExpression }));
+            var inLayer = layer == null ? new HashSet<Row>(data.RowList) : layer.Features();
             data.RowList.RemoveAll(r => inLayer.Contains(r) && (selected.Count == 0 || selected.Contains(r.OID)));
             data.Save();
-            if (layer != null) layer.SelectFeatures(new QueryFilter { WhereClause = "1 = 0" }, esriSelectionResultEnum.esriSelectionResultNew, false);
+            if (layer != null) layer.ClearSelection();
         }
 
         private static void CreateFeatureclass(Geoprocessor gp, CreateFeatureclass tool)

@@ -17,8 +17,8 @@ namespace ESRI.ArcGIS.Geoprocessor
         internal static void CopyRasterDataset(string inRaster, string outRasterDataset)
         {
             string inFolder, inName, outFolder, outName;
-            SplitPath(inRaster, out inFolder, out inName);
-            SplitPath(outRasterDataset, out outFolder, out outName);
+            Store.Split(inRaster, out inFolder, out inName);
+            Store.Split(outRasterDataset, out outFolder, out outName);
             var raster = (Raster)Workspace.Open(inFolder, WorkspaceKind.Raster).OpenRasterDataset(inName).CreateDefaultRaster();
             raster.SaveAs(outName, Workspace.Open(outFolder, WorkspaceKind.Raster), "GRID");
             var data = raster.Values.Where(v => !double.IsNaN(v)).ToList();
@@ -32,14 +32,6 @@ namespace ESRI.ArcGIS.Geoprocessor
             }
             File.WriteAllText(Store.Norm(outFolder) + "/" + outName + ".aux.xml",
                 "<PAMDataset>\n  <PAMRasterBand band=\"1\">\n    <Metadata>\n" + stats + "    </Metadata>\n  </PAMRasterBand>\n</PAMDataset>\n");
-        }
-
-        private static void SplitPath(string path, out string folder, out string name)
-        {
-            string p = Store.Norm(path);
-            int i = p.LastIndexOf('/');
-            folder = i < 0 ? "." : (i == 0 ? "/" : p.Substring(0, i));
-            name = p.Substring(i + 1);
         }
     }
 }
