@@ -3,9 +3,7 @@ namespace BMPSitingTool
     /// <summary>
     /// Names shared by the methods that write a dataset and the ones that look it up again, so
     /// their values must fit together: for example BB_Filter_Buf is BB_Filter + Buf, FLOWRas is FLOW
-    /// + "_Ras" (ConvertRastertoFeature names its output after the raster + "_Ras"), and Buf, BufMin
-    /// and DisMin share their first letters so that RemoveOverlap's 10-character FID_ name of a
-    /// buffer layer is the FID_ field Union wrote for the first input.
+    /// + "_Ras" (ConvertRastertoFeature names its output after the raster + "_Ras").
     /// </summary>
     public static class Resource
     {

@@ -70,25 +70,26 @@ namespace BMPSitingTool.Classes
                 // check that the path is valid and the file exists
                 if (File.Exists(path))
                 {
-                    // open the selected BMP file for reading.
-                    TextReader reader = new StreamReader(path);
-                 
-                    // call the serializer class.
-                    XmlSerializer xs = new XmlSerializer(typeof(SelectedBMPType));
+                    // open the selected BMP file for reading; it is closed also when reading fails.
+                    using (TextReader reader = new StreamReader(path))
+                    {
+                        // call the serializer class.
+                        XmlSerializer xs = new XmlSerializer(typeof(SelectedBMPType));
 
-                    XmlReaderSettings settings = new XmlReaderSettings();
-                    // DTDs are refused and no resolver is set, so the file cannot pull in external
-                    // entities or expand DTD-defined content while it is read.
-                    settings.DtdProcessing = DtdProcessing.Prohibit;
-                    settings.XmlResolver = null;
+                        XmlReaderSettings settings = new XmlReaderSettings();
+                        // DTDs are refused and no resolver is set, so the file cannot pull in external
+                        // entities or expand DTD-defined content while it is read.
+                        settings.DtdProcessing = DtdProcessing.Prohibit;
+                        settings.XmlResolver = null;
 
-                    // Deserialize the selected BMP file.  
-                    SelectedBMPType o = (SelectedBMPType)xs.Deserialize(XmlReader.Create(reader, settings));                    
-                    // This replaces the current list with the loaded one. It can be null if the
-                    // file has no SelectedBMP element, because the deserialized object comes from
-                    // the parameterless constructor.
-                    _selectedBMP = o.SelectedBMP;
-                     reader.Close();
+                        // Deserialize the selected BMP file.  
+                        SelectedBMPType o = (SelectedBMPType)xs.Deserialize(XmlReader.Create(reader, settings));                    
+                        // This replaces the current list with the loaded one. It can be null if the
+                        // file has no SelectedBMP element, because the deserialized object comes from
+                        // the parameterless constructor.
+                        _selectedBMP = o.SelectedBMP;
+                        reader.Close();
+                    }
                 }
                 else
                 {

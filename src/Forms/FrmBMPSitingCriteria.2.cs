@@ -37,13 +37,12 @@ namespace BMPSitingTool.Forms
             IMap pMap = mxDocument.FocusMap;
             try
             {
-                String outFileName = null;
+                String outFileName = strWorkspacePath;
                 String SoilRule_Count = System.Convert.ToString(SitingToolGlobal.createdSoilCount);
                 String app_count = System.Convert.ToString(SitingToolGlobal.appCount);
 
-                // strWorkspacePath must be at least two characters long, or Substring throws and
-                // the catch below reports it.
-                if (strWorkspacePath.Substring(strWorkspacePath.Length - 2, 2) != "\\")
+                // A separator is added only where the path does not already end with one.
+                if (!strWorkspacePath.EndsWith("\\"))
                 {
                     outFileName = strWorkspacePath + "\\";
                 }
@@ -99,7 +98,7 @@ namespace BMPSitingTool.Forms
                         pUnion.join_attributes = Resource.onlyFID;
                         geopro.Execute(pUnion, null);
 
-                        RemoveOverlap(strBufferLayerName);//added 30JAN2013
+                        RemoveOverlap(strBufferLayerName, InFlayerName);//added 30JAN2013
                     }
                     else//only buffer mx (for polyline and point geofeature)
                     {
@@ -148,7 +147,7 @@ namespace BMPSitingTool.Forms
                         pUnion.gaps = Resource.GAPS;
                         geopro.Execute(pUnion, null);
 
-                        RemoveOverlap(strBufferLayerName);//added 30JAN2013
+                        RemoveOverlap(strBufferLayerName, strBufMinLayerName);//added 30JAN2013
                     }
                     else
                     {
@@ -182,7 +181,7 @@ namespace BMPSitingTool.Forms
                         pUnion.gaps = Resource.GAPS;
                         geopro.Execute(pUnion, null);
 
-                        RemoveOverlap(strBufferLayerName);//added 30JAN2013
+                        RemoveOverlap(strBufferLayerName, strDisMINLayerName);//added 30JAN2013
                     }
                 }
 
@@ -218,11 +217,11 @@ namespace BMPSitingTool.Forms
             try
             {
 
-                String outFileName = null;
+                String outFileName = strWorkspacePath;
                 String SoilRule_Count = System.Convert.ToString(SitingToolGlobal.createdSoilCount);
                 String app_count = System.Convert.ToString(SitingToolGlobal.appCount);
 
-                if (strWorkspacePath.Substring(strWorkspacePath.Length - 2, 2) != "\\")
+                if (!strWorkspacePath.EndsWith("\\"))
                 {
                     outFileName = strWorkspacePath + "\\";
                 }
@@ -264,7 +263,7 @@ namespace BMPSitingTool.Forms
                         pUnion.join_attributes = Resource.onlyFID;
                         geopro.Execute(pUnion, null);
 
-                        RemoveOverlap(strBufferLayerName);//added 6FEB2013
+                        RemoveOverlap(strBufferLayerName, strDisMINLayerName);//added 6FEB2013
                     }
                     else//only buffer mx (for polyline and point geofeature)
                     {
@@ -305,7 +304,7 @@ namespace BMPSitingTool.Forms
                         pUnion.gaps = Resource.GAPS;
                         geopro.Execute(pUnion, null);
 
-                        RemoveOverlap(strBufferLayerName);//added 6FEB2013
+                        RemoveOverlap(strBufferLayerName, strBufMinLayerName);//added 6FEB2013
 
                     }
                     else
@@ -337,7 +336,7 @@ namespace BMPSitingTool.Forms
                         pUnion.gaps = Resource.GAPS;
                         geopro.Execute(pUnion, null);
 
-                        RemoveOverlap(strBufferLayerName);
+                        RemoveOverlap(strBufferLayerName, strDisMINLayerName);
                     }
                 }
 
@@ -390,8 +389,8 @@ namespace BMPSitingTool.Forms
 
                 pSRef = SitingToolUtilities.GetSpatialReferenceForLayer(pLayer);
 
-                String outFileName = null;
-                if (strWorkspacePath.Substring(strWorkspacePath.Length - 2, 2) != "\\")
+                String outFileName = strWorkspacePath;
+                if (!strWorkspacePath.EndsWith("\\"))
                 {
                     outFileName = strWorkspacePath + "\\";
                 }
@@ -452,6 +451,7 @@ namespace BMPSitingTool.Forms
                 pWholeExtentFeature = outLayer.FeatureClass.CreateFeature();
                 pWholeExtentFeature.Shape = pPoly;
                 pWholeExtentFeature.Store();
+                ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pWholeExtentFeatureCursor);
 
             }
             catch (Exception exc)
@@ -466,10 +466,11 @@ namespace BMPSitingTool.Forms
                    
 
         /// <summary>
-        /// Deletes from the union output every row whose truncated FID_ field is not -1. A row with
-        /// -1 lies outside the input that field refers to, so only that part of the union stays.
+        /// Deletes from the union output every row whose FID_ field of the union's first input,
+        /// firstInputName, is not -1. A row with -1 lies outside that input, so only that part of
+        /// the union stays.
         /// </summary>
-        private void RemoveOverlap(String fileName)
+        private void RemoveOverlap(String fileName, String firstInputName)
         {
             IMxDocument mxDocument = (IMxDocument)m_application.Document;
             IMap pMap = mxDocument.FocusMap;
@@ -487,9 +488,9 @@ namespace BMPSitingTool.Forms
                 }
 
                 // Shapefile field names are limited to 10 characters. The name built here must
-                // match the FID field that Union wrote into the table. For example,
-                // FID_RoadsBuf1_1 becomes FID_RoadsB.
-                pFID_Name = "FID_" + pLayer.Name;
+                // match the FID field that Union wrote into the table for its first input. For
+                // example, FID_RoadsBufDisMin1_1 becomes FID_RoadsB.
+                pFID_Name = "FID_" + firstInputName;
                 if (pFID_Name.Length > 10)
                     pFID_Name = pFID_Name.Substring(0, 10);//restricted length filed name to 10 cahr required only for shapefile
 

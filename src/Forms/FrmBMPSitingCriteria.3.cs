@@ -178,9 +178,9 @@ namespace BMPSitingTool.Forms
                 }
                 else
                 {
-                    // Reuses pIFeatureInputLayer, so the finally block releases the "BB_Area"
-                    // layer found here rather than the land use input layer. That input layer is
-                    // never released on this path.
+                    // Reuses pIFeatureInputLayer, so the land use input layer is released first
+                    // and the finally block releases the "BB_Area" layer found here.
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pIFeatureInputLayer);
                     pIFeatureInputLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(strResult + "BB_Area", pMap);
                     if (pIFeatureInputLayer != null) pMap.DeleteLayer(pIFeatureInputLayer);
                     Logger.WriteToLog(SitingToolBar.LOGFILE, "No features satisfy land use vector data criteria for " + oBMP.BMPName + ".");
@@ -449,9 +449,6 @@ namespace BMPSitingTool.Forms
                 if (pISelectionSet.Count == 0)
                 {
                     Logger.WriteToLog(SitingToolBar.LOGFILE, "No features satisfy HSG criteria for " + oBMP.BMPName + ".");
-                    // Nulled so the finally block does not release the soil input layer on this
-                    // path.
-                    pIFeatureInputLayer = null;
                     return null;                    
                 }
                 else
@@ -532,6 +529,7 @@ namespace BMPSitingTool.Forms
                         strWhereClause = strWhereClause + "," + pRasterRow.get_Value(pRasterRow.Fields.FindField("LUCODE"));
                         pRasterRow = pRasterCursor.NextRow();
                     }
+                    ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterCursor);
                     
                     // Stays empty only when no row is suitable.
                     if (string.IsNullOrEmpty(strWhereClause))

@@ -661,6 +661,7 @@ namespace BMPSitingTool.Forms
             {
                 MessageBox.Show("Error at CheckData_Availability: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at CheckData_Availability: " + ex.Message);
+                return false;
             }
             finally
             {
@@ -672,8 +673,7 @@ namespace BMPSitingTool.Forms
                     ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(layerObj);
             }
 
-            // Reached both after all checks pass and after an exception was caught, so callers
-            // cannot tell those two cases apart.
+            // Reached only after all checks pass.
             return true;
         }
     }

@@ -918,6 +918,12 @@ namespace BMPSitingTool.Forms
                     pTemplate.in_features = Resource.TempLayer;
                     gp.Execute(pTemplate, null);
 
+                    // The temporary layer goes from the map, so that it holds no lock on the copy
+                    // that the dissolve below deletes and renames.
+                    pSourceLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(Resource.TempLayer, pMap);
+                    if (pSourceLayer != null)
+                        pMap.DeleteLayer(pSourceLayer);
+
 
                     if (pDissolve)
                     {
@@ -1131,7 +1137,7 @@ namespace BMPSitingTool.Forms
 
                 //Set folder path and dataset name in workspace name.
                 pWsName.PathName = pWkspace.PathName;
-                pWsName.WorkspaceFactoryProgID = "esriCore.shapefileworkspacefactory.1";
+                pWsName.WorkspaceFactoryProgID = "esriDataSourcesFile.shapefileworkspacefactory.1";
 
                 //Set workspace name property for output dataset.
                 pOutDSName.WorkspaceName = pWsName;

@@ -111,11 +111,9 @@ namespace BMPSitingTool.Forms
                     foreach (String strItem in selectedBMPTypeList)
                     {
                         lstBMPSel.Items.Add(strItem, strItem, "");
-                        // Each saved type is taken out of the available list so that no type sits
-                        // in both. The lookup returns the first item whose text begins with
-                        // strItem.
-                        ListViewItem foundItem = lstBMP.FindItemWithText(strItem);
-                        lstBMP.Items.RemoveAt(foundItem.Index);
+                        // Each saved type is taken out of the available list, by its key, so that
+                        // no type sits in both. A type no longer in the criteria is not there.
+                        lstBMP.Items.RemoveByKey(strItem);
                     }
                 }
 

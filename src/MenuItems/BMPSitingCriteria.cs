@@ -160,6 +160,7 @@ namespace BMPSitingTool.MenuItems
                 // The command's embedded bitmap doubles as the form icon.
                 System.Drawing.Bitmap tempBitMap = new System.Drawing.Bitmap(GetType(), bitmapResourceName);
                 IntPtr intPtr = tempBitMap.GetHicon();
+                tempBitMap.Dispose();
                 System.Drawing.Icon tempICon = System.Drawing.Icon.FromHandle(intPtr);
                 m_frmBMPSitingCriteria.Icon = tempICon;
 
@@ -218,10 +219,11 @@ namespace BMPSitingTool.MenuItems
                 }
                 catch (Exception ex)
                 {
-                    // Any failure while loading is reported and logged, and the form is left built
-                    // but not shown.
+                    // Any failure while loading is reported and logged, and the form that was not
+                    // shown goes, so that the next click builds it again.
                     MessageBox.Show("Error at MenuItem: BMPSitingCriteria, OnClick: " + ex.Message,Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                     Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at MenuItem: BMPSitingCriteria, OnClick: " + ex.Message);
+                    m_frmBMPSitingCriteria.Dispose();
                 }
                 
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "BMPSitingCriteria:  end ");

@@ -57,6 +57,31 @@ namespace BMPSitingTool.Tests
         }
 
         [Fact]
+        public void SelectBMPTypesShowsTheSavedPracticesByTheirWholeNames()
+        {
+            // A practice whose name begins with a saved one comes first, and a saved practice is
+            // no longer in the criteria.
+            var criteria = new BMPCriteria(m_folder + "/");
+            criteria.LoadBMPCriteria(criteria.SitingToolCriteriaFile);
+            criteria.BMPList.Insert(0, new BMPobj { BMPName = "Wet Pond Extended" });
+            criteria.SaveBMPCriteria(criteria.SitingToolCriteriaFile);
+            var selected = new SelectedBMPType(m_folder + "/") { SelectedBMP = new List<string> { "Wet Pond", "Retired Practice", "Green Roof" } };
+            selected.SaveSelectedBMPList(selected.SelectBMPTypeFile);
+
+            string[] available = null, chosen = null;
+            var messages = TestSupport.Run(() => Command("Select BMP Types").OnClick(), form =>
+            {
+                available = TestSupport.Control<ListView>(form, "lstBMP").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                chosen = TestSupport.Control<ListView>(form, "lstBMPSel").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                TestSupport.Control<Button>(form, "button1").PerformClick();
+            });
+
+            Assert.Empty(messages);
+            Assert.Equal(new[] { "Bioretention", "Infiltration Trench", "Porous Pavement", "Vegetated Swale", "Wet Pond Extended" }, available);
+            Assert.Equal(new[] { "Green Roof", "Retired Practice", "Wet Pond" }, chosen);
+        }
+
+        [Fact]
         public void SelectBMPTypesRefusesAnEmptySelection()
         {
             bool stayedOpen = false;

@@ -116,6 +116,11 @@ namespace BMPSitingTool.Tests
             Geometry all = new[] { "Bioretention", "Green Roof", "Porous Pavement", "Vegetated Swale", "Infiltration Trench" }.Select(Sites).Aggregate((a, b) => a.Union(b));
             AssertSites(all, Sites("Composite"));
             Assert.Contains("VegetatedSwale" + SitingToolGlobal.appCount, LayerNames());
+            // The run's result layers are left shown, the rest hidden; no temporary layer is left.
+            IMap map = m_app.MxDocument.FocusMap;
+            Assert.Equal(new[] { "Bioretention", "Composite", "GreenRoof", "InfiltrationTrench", "PorousPavement", "VegetatedSwale" }.Select(n => n + SitingToolGlobal.appCount),
+                Enumerable.Range(0, map.LayerCount).Select(i => map.get_Layer(i)).Where(l => l.Visible).Select(l => l.Name).OrderBy(n => n));
+            Assert.DoesNotContain("TempLayer", LayerNames());
 
             // A second run in the same session makes its own layers.
             int first = SitingToolGlobal.appCount;
@@ -130,6 +135,14 @@ namespace BMPSitingTool.Tests
         {
             AssertSites(Box(0, 290, 600, 390), SitesFor("RB", "<50"));
             AssertSites(Box(0, 0, 250, 600).Union(Box(350, 0, 600, 600)), SitesFor("SB", ">50"));
+
+            // A band around a layer with a short name: the union's field for its inner buffer is
+            // not the band's name cut to 10 characters.
+            IMap map = m_app.MxDocument.FocusMap;
+            map.AddLayer(new FeatureLayer { FeatureClass = ((IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer("roads", map)).FeatureClass, Name = "rd" });
+            m_settings.Roaddata = "rd";
+            m_settings.SaveSettings(m_settings.SitingToolSettingsFile);
+            AssertSites(Box(0, 290, 600, 320).Union(Box(0, 360, 600, 390)), SitesFor("RB", "20-50"));
         }
 
         [Fact]
