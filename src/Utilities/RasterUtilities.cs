@@ -477,6 +477,8 @@ namespace BMPSitingTool.Utilities
                 MessageBox.Show("Error at Create_Join: " + ex.Message, Resource.BMPSitingTitle,
                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Create_Join: " + ex.Message);
+                // No join was written, so the caller gets the error and no name.
+                throw;
             }
             finally
             {
@@ -488,8 +490,8 @@ namespace BMPSitingTool.Utilities
 
                 if (pRelationshipFactory != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRelationshipFactory);
                 if (pMemoryRelationClass != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pMemoryRelationClass);
-                if (pGeoFeatureLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pGeoFeatureLayer);
-                if (pLayerDefinition != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayerDefinition);
+                // pGeoFeatureLayer and pLayerDefinition are the caller's layer, which the caller
+                // goes on using, so they are not released here.
                 if (pJoinFeatureClass != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pJoinFeatureClass);
                 if (pQueryFilter != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pQueryFilter);
                 if (pFeaturelayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeaturelayer);
@@ -535,6 +537,7 @@ namespace BMPSitingTool.Utilities
                 MessageBox.Show("Error at Delete_Raster: " + ex.Message, Resource.BMPSitingTitle,
                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Delete_Raster: " + ex.Message);
+                booDeleted = false;
             }
             finally
             {
@@ -753,7 +756,9 @@ namespace BMPSitingTool.Utilities
                 RasterOperators Ops = new RasterOperators(settings, pMap);
                 IHydrologyOp pHydrologyOp = Ops.HydrologyOp;
 
-                flowDirectionGrid = (IRaster)pHydrologyOp.FlowDirection((IGeoDataset)pInputRaster, true, true);
+                // No drop raster: the output is the direction raster that dirFLOW and the
+                // accumulation below need.
+                flowDirectionGrid = (IRaster)pHydrologyOp.FlowDirection((IGeoDataset)pInputRaster, false, true);
                 //Save Flow Direction as dirFLOW
                 pSaveAs2 = (ISaveAs2)flowDirectionGrid;
                 pSaveAs2.SaveAsRasterDataset("dirFLOW", pWorkspace, Resource.GRID, null);

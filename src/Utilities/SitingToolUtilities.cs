@@ -127,8 +127,7 @@ namespace BMPSitingTool.Utilities
                     strPath = strPath + "There should not be spaces in the map document name and path." + Environment.NewLine;
                 }
 
-                // Each setting must be non-null. A null value throws, and the catch still falls
-                // through to return true, so an exception never blocks the run.
+                // Each setting must be non-null. A null value throws, and the catch returns false.
                 if (m_settings.DEMdata.IndexOf(" ", 0) >= 0)
                 {
                     strPath = strPath + "There should not be spaces in DEM layer." + Environment.NewLine;
@@ -194,6 +193,7 @@ namespace BMPSitingTool.Utilities
             {
                 MessageBox.Show("Error at CheckDataPath_LayerName: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at CheckDataPath_LayerName: " + ex.Message);
+                return chkPath;
             }
 
             chkPath = true;
@@ -304,9 +304,6 @@ namespace BMPSitingTool.Utilities
                 MessageBox.Show("Error at GetInputRasterLayerCount: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at GetInputRasterLayerCount: " + ex.Message);
             }
-
-            // Only the last layer visited is released, after the loop.
-            if (pLyr != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLyr);
 
             return layerCount;
         }
@@ -619,7 +616,7 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayer);
+                // pLayer is a map layer, which the map keeps, so it is not released here.
                 if (spatRef != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(spatRef);
             }
             return retVal;
@@ -885,18 +882,16 @@ namespace BMPSitingTool.Utilities
             }
             finally
             {
-                if (pDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataset);
-                if (pStandaloneTableCol != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pStandaloneTableCol);
-                if (pTable != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pTable);
+                // pDataset, pStandaloneTableCol, pLayer and, without CreateJoin, pTable are the
+                // caller's map and its layers and tables, so they are not released here.
+                if (pTable != null && CreateJoin) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pTable);
                 if (pLyrDispTable != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLyrDispTable);
                 if (pTblDispTable != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pTblDispTable);
                 if (ptable1 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(ptable1);
                 if (ptable2 != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(ptable2);
-                if (pLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayer);
                 if (pFeatClass != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatClass);
                 if (pJoinLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pJoinLayer);
                 if (pQF != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pQF);
-                if (pDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataset);
             }
             return retVal;
         }
@@ -933,8 +928,7 @@ namespace BMPSitingTool.Utilities
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at GetSpatialReferenceForLayer: " + ex.Message);
             }
 
-            if (pFeatLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeatLayer);
-            if (pRasterLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterLayer);
+            // pFeatLayer and pRasterLayer are the caller's layer, so they are not released here.
             if (pGeoDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pGeoDataset);
             if (pRasterProps != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterProps);
 
@@ -966,10 +960,7 @@ namespace BMPSitingTool.Utilities
                 MessageBox.Show("Error at Copy_RasterData_toCachefolder: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Copy_RasterData_toCachefolder: " + ex.Message);
             }
-            finally
-            {
-                if (pLayerHandle != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pLayerHandle);
-            }
+            // pLayerHandle is a map layer, which the map keeps, so it is not released here.
             return retVal;
         }
 
@@ -1004,9 +995,7 @@ namespace BMPSitingTool.Utilities
                 MessageBox.Show("Error at Copy_Raster_Data: " + ex.Message, Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Copy_Raster_Data: " + ex.Message);
             }
-            // The layer passed in is finally released here, and Copy_RasterData_toCachefolder
-            // releases the same object again in its finally block.
-            if (pRasterLayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pRasterLayer);
+            // The layer passed in is the caller's map layer, so it is not released here.
             if (dsName != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(dsName);
         }
 
@@ -1029,9 +1018,10 @@ namespace BMPSitingTool.Utilities
                         // path must be given without one, as Rasterfolder is.
                         if (dsName.WorkspaceName.PathName == path + "\\")
                         {
-                            // The loop continues after a layer is deleted, so the index skips the
-                            // layer that shifts into the freed slot.
+                            // The index steps back after a layer is deleted, so the layer that
+                            // shifts into the freed slot is looked at too.
                             pMap.DeleteLayer(pLayer);
+                            i--;
                         }
                     }
                 }
@@ -1164,9 +1154,9 @@ namespace BMPSitingTool.Utilities
         }
 
         /// <summary>
-        /// This walks the whole expression and rebuilds it, converting each run of digits the same
-        /// way Parse_Expression does. A decimal point or minus sign is not numeric on its own, so
-        /// it splits a number into separate runs; for example "2.5" is treated as "2", "." and "5".
+        /// This walks the whole expression and rebuilds it, converting each number the same way
+        /// Parse_Expression does. A decimal point after a digit belongs to the number, so "2.5" is
+        /// one number; a minus sign is not numeric on its own.
         /// </summary>
         public static string Parse_Expression2(string strExp, bool pParse, double cellSize)
         {
@@ -1175,12 +1165,14 @@ namespace BMPSitingTool.Utilities
             string cTemp1 = null;
             string lastStrVal = null;
             bool bNumVal = false;
+            bool bDigit = false;
 
             try
             {
                 for (int i = 0; i < strExp.Length; i++)
                 {
                     cTemp = strExp.Substring(i, 1);
+                    bDigit = IsNumeric(cTemp) | (bNumVal & cTemp == ".");
                     if ((cTemp == "<" | cTemp == ">" | cTemp == "="))
                     {
                         // When the operator is the last character, reading one past it throws. The
@@ -1199,7 +1191,7 @@ namespace BMPSitingTool.Utilities
                     }
                     else
                     {
-                        if (IsNumeric(cTemp) == false)
+                        if (bDigit == false)
                         {
                             if (bNumVal == true)
                             {
@@ -1222,7 +1214,7 @@ namespace BMPSitingTool.Utilities
                         }
                     }
 
-                    if (IsNumeric(cTemp) == true)
+                    if (bDigit == true)
                     {
                         bNumVal = true;
                         lastStrVal = lastStrVal + cTemp;
@@ -1234,12 +1226,14 @@ namespace BMPSitingTool.Utilities
                     }
                 }
 
-                // A trailing digit run is appended as it stands, without the cell conversion and
-                // without a leading space. For example, "<=5" with pParse true returns "<=5", not
-                // a cell count.
+                // A trailing number gets the same cell conversion as the others when pParse is
+                // true; otherwise it is appended as it stands, without a leading space.
                 if (string.IsNullOrEmpty(lastStrVal) == false)
                 {
-                    retVal = retVal + lastStrVal;
+                    if (pParse == true)
+                        retVal = retVal + " " + Convert.ToDouble(lastStrVal) / (2.295675E-05 * cellSize * cellSize);
+                    else
+                        retVal = retVal + lastStrVal;
                 }
             }
             catch (Exception ex)
