@@ -60,7 +60,6 @@ namespace BMPSitingTool.Forms
 
                 IFeatureLayer pLayer = null;
                 pLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(InFlayerName, pMap);
-                IEnvelope pEnvelope = null;
 
 
                 ESRI.ArcGIS.Geoprocessor.Geoprocessor geopro = new Geoprocessor();
@@ -133,8 +132,6 @@ namespace BMPSitingTool.Forms
                         pDissolveWholeFCFeasure.multi_part = Resource.multiPART;
                         geopro.Execute(pDissolveWholeFCFeasure, null);
 
-                        mxDocument = (IMxDocument)m_application.Document;
-                        pEnvelope = ((IActiveView)mxDocument.ActiveView).FullExtent as IEnvelope;
                         // The whole-extent polygon is written under the BufMax name, so the union
                         // below uses it as the outer limit.
                         GenerateLayerWholeExtent(strWorkspacePath, strBufMaxLayerName);
@@ -234,7 +231,6 @@ namespace BMPSitingTool.Forms
 
                 IFeatureLayer pLayer = null;
                 pLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(InFlayerName, pMap);
-                IEnvelope pEnvelope = null;
 
                 if (bufferMin <= 0)
                 {
@@ -289,8 +285,6 @@ namespace BMPSitingTool.Forms
                         pSingleSlectedFeasureBuffer.buffer_distance_or_field = bufferMin;
                         geopro.Execute(pSingleSlectedFeasureBuffer, null);
 
-                        mxDocument = (IMxDocument)m_application.Document;
-                        pEnvelope = ((IActiveView)mxDocument.ActiveView).FullExtent as IEnvelope;
                         // GenerateLayerWholeExtent always writes a shapefile. That is why the
                         // second union input here uses a disk path while the first uses an
                         // in-memory one.

@@ -46,12 +46,11 @@ namespace BMPSitingTool.Forms
 
                 // A polygon layer already converted from the impervious raster is reused; only
                 // when none exists is the raster converted again.
-                pRasterFLayer = (IFeatureLayer)BMPSitingTool.Utilities.SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Settings.Imperviousdata + "_Ras");
+                pRasterFLayer = BMPSitingTool.Utilities.SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Settings.Imperviousdata + "_Ras");
                 if (pRasterFLayer == null)
                 {
                     pRasterFLayer = new FeatureLayer();
-                    IFeatureClass pTmpFeatClass = BMPSitingTool.Utilities.RasterUtilities.ConvertRastertoFeature(Settings.Rasterfolder, Settings.Imperviousdata, false, false, oBMP.BMPName, Settings, _bMPCriteria, pMap);
-                    pRasterFLayer.FeatureClass = pTmpFeatClass;
+                    pRasterFLayer.FeatureClass = BMPSitingTool.Utilities.RasterUtilities.ConvertRastertoFeature(Settings.Rasterfolder, Settings.Imperviousdata, false, false, oBMP.BMPName, Settings, _bMPCriteria, pMap);
                 }
 
                 IQueryFilter pFilter;
@@ -236,7 +235,7 @@ namespace BMPSitingTool.Forms
                 else
                 {
                     BMPSitingTool.Utilities.RasterUtilities.ConvertRastertoFeature(Settings.Rasterfolder, Resource.FLOW, true, true, oBMP.BMPName, Settings, _bMPCriteria, pMap);
-                    pFeatureLayerRasterFLayer = (IFeatureLayer)BMPSitingTool.Utilities.SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Resource.FLOWRas);
+                    pFeatureLayerRasterFLayer = BMPSitingTool.Utilities.SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Resource.FLOWRas);
                 }
 
                 IQueryFilter pFilter;
@@ -329,9 +328,6 @@ namespace BMPSitingTool.Forms
                 // The output is looked up by name in the map, which relies on the geoprocessor
                 // adding its result to the map; if it does not, this lookup yields null and the
                 // next line throws into the catch below.
-                pOutInterLyr = (IFeatureLayer)BMPSitingTool.Utilities.SitingToolUtilities.GetInputFeatureLayer(strResultName, pMap);
-                pOutfClass = pOutInterLyr.FeatureClass;
-
                 //check for non-existant intersections to remove empty layers from display.   
                 pOutInterLyr = (IFeatureLayer)BMPSitingTool.Utilities.SitingToolUtilities.GetInputFeatureLayer(strResultName, pMap);
                 pOutfClass = pOutInterLyr.FeatureClass;

@@ -752,7 +752,7 @@ namespace BMPSitingTool.Forms
 
                     // Passes the layer's selection set, so only the selected features are
                     // exported; the null query filter adds no further restriction.
-                    pExportOp.ExportFeatureClass(pInDSName, null, pSelectionSet, null, (IFeatureClassName)pOutFeatureClassName, 0);
+                    pExportOp.ExportFeatureClass(pInDSName, null, pSelectionSet, null, pOutFeatureClassName, 0);
 
 
                 }
@@ -894,7 +894,7 @@ namespace BMPSitingTool.Forms
                     //Make Feature Layer
                     ESRI.ArcGIS.DataManagementTools.MakeFeatureLayer pMakeFeLayer = new ESRI.ArcGIS.DataManagementTools.MakeFeatureLayer();
                     pMakeFeLayer.in_features = Settings.WorkingfolderParent + "\\" + strExportName + Resource.ShapeFileExt;
-                    pMakeFeLayer.out_layer = Resource.TempLayer; ;
+                    pMakeFeLayer.out_layer = Resource.TempLayer;
                     // The layer holds only the matching features, so that Delete Features, which
                     // takes every feature of a layer without a selection, deletes none when none match.
                     pMakeFeLayer.where_clause = whereClause;
@@ -914,9 +914,9 @@ namespace BMPSitingTool.Forms
                     // Deletes the features picked by the where clause from the copied shapefile,
                     // so the result keeps only the features that do not match whereClause. The
                     // order matters: copy, layer, select, then delete.
-                    ESRI.ArcGIS.DataManagementTools.DeleteFeatures pTemplate = new ESRI.ArcGIS.DataManagementTools.DeleteFeatures();
-                    pTemplate.in_features = Resource.TempLayer;
-                    gp.Execute(pTemplate, null);
+                    ESRI.ArcGIS.DataManagementTools.DeleteFeatures pDeleteFeatures = new ESRI.ArcGIS.DataManagementTools.DeleteFeatures();
+                    pDeleteFeatures.in_features = Resource.TempLayer;
+                    gp.Execute(pDeleteFeatures, null);
 
                     // The temporary layer goes from the map, so that it holds no lock on the copy
                     // that the dissolve below deletes and renames.
@@ -981,10 +981,9 @@ namespace BMPSitingTool.Forms
         private string Get_Available_name(string strName)
         {
             string strReturn = null;
-            int itemplusone = 0;
 
 
-            string temp = strName;
+            string strCandidate = strName;
             int i = 0;
             try
             {
@@ -1005,15 +1004,14 @@ namespace BMPSitingTool.Forms
 
                 // Each attempt builds from the original name, so suffixes never stack, e.g.
                 // "sites_1_2".
-                while (pws2.get_NameExists(esriDatasetType.esriDTFeatureClass, temp))
+                while (pws2.get_NameExists(esriDatasetType.esriDTFeatureClass, strCandidate))
                 {
                     i++;
 
-                    itemplusone = i;
-                    temp = strName + "_" + itemplusone;
+                    strCandidate = strName + "_" + i;
                 }
 
-                strReturn = temp;
+                strReturn = strCandidate;
             }
 
             catch (Exception ex)
@@ -1043,8 +1041,8 @@ namespace BMPSitingTool.Forms
             try
             {
                 //Source Model files
-                pSlRaster = (IFeatureClass)SitingToolUtilities.OpenShapeFile(_settings.Rasterfolder, Resource.SLOPERas);
-                pFlRaster = (IFeatureClass)SitingToolUtilities.OpenShapeFile(_settings.Rasterfolder, Resource.FLOWRas);
+                pSlRaster = SitingToolUtilities.OpenShapeFile(_settings.Rasterfolder, Resource.SLOPERas);
+                pFlRaster = SitingToolUtilities.OpenShapeFile(_settings.Rasterfolder, Resource.FLOWRas);
 
                 // try Delete first
          
