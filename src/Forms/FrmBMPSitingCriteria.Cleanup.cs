@@ -118,7 +118,6 @@ namespace BMPSitingTool.Forms
 
 				//delete intermediate road, stream, and land use layers
 
-				pDisLayer = null;
 				// These names carry no soil id or run suffix. They are fixed names per input
 				// dataset, so each run reuses them.
 				pDisLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(Settings.Roaddata + Resource.BufMax, pMap);
@@ -145,7 +144,6 @@ namespace BMPSitingTool.Forms
 				// Each name is the base name + resource name + id + "_" + appCount, with no
 				// separator before the id. For example, id 2 and appCount 5 give Settings.Roaddata
 				// + Resource.Buf + "2_5".
-				soilId = 0;
 				//delete road soil depth split layers
 				for (soilId = 0; soilId <= SitingToolGlobal.createdSoilCount; soilId++)
 				{
@@ -196,7 +194,6 @@ namespace BMPSitingTool.Forms
 				if (pDisLayer != null)
 					pMap.DeleteLayer(pDisLayer);
 
-				soilId = 0;
 				//delete stream's soil depth split layers
 				for (soilId = 0; soilId <= SitingToolGlobal.createdSoilCount; soilId++)
 				{
@@ -248,7 +245,6 @@ namespace BMPSitingTool.Forms
 
 				// Only ids 1 to createdSoilCount are looked up in the map for land use. The
 				// dataset loop further down still starts at 0.
-				soilId = 1;
 				//delete land use's soil depth split layers
 				for (soilId = 1; soilId <= SitingToolGlobal.createdSoilCount; soilId++)
 				{
@@ -300,7 +296,6 @@ namespace BMPSitingTool.Forms
 				if (pDisLayer != null)
 					pMap.DeleteLayer(pDisLayer);
 
-				soilId = 0;
 				//delete merge layers' soil depth split layers
 				for (soilId = 0; soilId <= SitingToolGlobal.createdSoilCount; soilId++)
 				{

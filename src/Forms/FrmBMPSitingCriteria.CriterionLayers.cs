@@ -123,10 +123,8 @@ namespace BMPSitingTool.Forms
             //Copy land use data to working folder
             IFeatureLayer pIFeatLay = null;
             IFeatureLayer pIFeatureInputLayer = null;
-            IFeatureClass m_FeatClassLU = null;
+            IFeatureClass pFeatClassLU = null;
 
-            IFeatureLayer pIFeatLayClip = null;
-            
 
             try
             {
@@ -163,17 +161,17 @@ namespace BMPSitingTool.Forms
                     // argument of the export depends only on whether DC_BB_State is "1".
                     if (oBMP.DC_BB_State != "1" & pIFeatureInputLayer != null)//Limiting spatial analsyis to boundary contraints.
                     {
-                        m_FeatClassLU = Get_ExportedShapefile(pIFeatureInputLayer, strResult + Resource.BB_Filter, true);
+                        pFeatClassLU = Get_ExportedShapefile(pIFeatureInputLayer, strResult + Resource.BB_Filter, true);
                     }
                     else
                     {
-                        m_FeatClassLU = Get_ExportedShapefile(pIFeatureInputLayer, strResult + Resource.BB_Filter, false);
+                        pFeatClassLU = Get_ExportedShapefile(pIFeatureInputLayer, strResult + Resource.BB_Filter, false);
                     }
                     pMap.ClearSelection();
                     pIFeatLay = new FeatureLayer();
-                    pIFeatLay.FeatureClass = m_FeatClassLU;
+                    pIFeatLay.FeatureClass = pFeatClassLU;
                     pIFeatLay.Visible = true;
-                    pIFeatLay.Name = m_FeatClassLU.AliasName;
+                    pIFeatLay.Name = pFeatClassLU.AliasName;
                     pMap.AddLayer(pIFeatLay);
                 }
                 else
@@ -192,11 +190,9 @@ namespace BMPSitingTool.Forms
                 {
                     return pIFeatLay;
                 }
-                // The alias keeps the unbuffered layer, which supplies the workspace path and
-                // browse name for the buffer step.
-                pIFeatLayClip = pIFeatLay;
-                // Relies on the FeatureLayer also implementing IDataset.
-                IDataset pDataset = (IDataset)pIFeatLayClip;
+                // Relies on the FeatureLayer also implementing IDataset: the unbuffered layer
+                // supplies the workspace path and browse name for the buffer step.
+                IDataset pDataset = (IDataset)pIFeatLay;
                 
                 PrepareBufferFeature(oBMP.DC_BB, pDataset.Workspace.PathName, pDataset.BrowseName);
                 
@@ -330,7 +326,7 @@ namespace BMPSitingTool.Forms
                 aList.Add("Y");
                 aList.Add("Z");
 
-                bool isTrue = false;
+                bool bInRange = false;
                 int i = 0;
                 string str = "";
                 string strStart = "";
@@ -346,12 +342,12 @@ namespace BMPSitingTool.Forms
                 for (i = 0; i <= aList.Count - 1; i++)
                 {
                     str = (aList[i]).ToString();
-                    if (str == strStart) isTrue = true;
-                    if (isTrue == true) sList.Add(aList[i]);
+                    if (str == strStart) bInRange = true;
+                    if (bInRange == true) sList.Add(aList[i]);
                     // An empty end letter stops the range after its start letter, so "B-" yields
                     // just "B". An end letter that comes before the start never closes the range,
                     // and every letter from the start through Z is kept.
-                    if (str == strEnd | (string.IsNullOrEmpty(strEnd))) isTrue = false;
+                    if (str == strEnd | (string.IsNullOrEmpty(strEnd))) bInRange = false;
                 }
 
                 ArrayList oList = null;
@@ -394,8 +390,8 @@ namespace BMPSitingTool.Forms
             IFeatureLayer pIFeatureInputLayer = null;
             
             string strSoilWhereClause;
-            string strLandGroup;
-            ArrayList strSoilList;
+            string strSoilGroup;
+            ArrayList aSoilList;
             int i;
             IQueryFilter pQueryFilter;
             IFeatureSelection pFeatureSelection;
@@ -421,21 +417,21 @@ namespace BMPSitingTool.Forms
                 /* create selection set - selecting only those features that are part the HSG 
                  * Added range of soil groups in the initial run */
                 strSoilWhereClause = "HYDGRP In (";
-                strLandGroup = oBMP.DC_HG;
-                if (strLandGroup.Length == 1)
+                strSoilGroup = oBMP.DC_HG;
+                if (strSoilGroup.Length == 1)
                 {
                     // Expands a single group into a one-letter range, because Get_Soil_Groups
                     // reads both sides of a '-' and fails without one. For example "C" becomes
                     // "C-C", which matches C only.
-                    strLandGroup = strLandGroup + "-" + strLandGroup;
+                    strSoilGroup = strSoilGroup + "-" + strSoilGroup;
                 }
 
                 /* Get soil group values */
-                strSoilList = Get_Soil_Groups(strLandGroup, "-");
+                aSoilList = Get_Soil_Groups(strSoilGroup, "-");
 
-                for (i = 0; i <= strSoilList.Count - 1; i++)
+                for (i = 0; i <= aSoilList.Count - 1; i++)
                 {
-                    strSoilWhereClause = strSoilWhereClause + "'" + strSoilList[i] + "',";
+                    strSoilWhereClause = strSoilWhereClause + "'" + aSoilList[i] + "',";
                 }
                 // Trims the trailing comma left by the loop before closing the list. An empty soil
                 // list leaves "HYDGRP In (" plus ")", an empty In list.
@@ -453,7 +449,6 @@ namespace BMPSitingTool.Forms
                 }
                 else
                 {
-                    pIFeatureClass = null;
                     pIFeatureClass = Get_ExportedShapefile(pIFeatureInputLayer, strResult + "Result_Filter", false);
                     pMap.ClearSelection();
                     pFeatureLayer = SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent,
@@ -551,8 +546,7 @@ namespace BMPSitingTool.Forms
                         }
                         else
                         {
-                            pIFeatureClass = null;
-                            pIFeatureClass = Get_ExportedShapefile(pIFeatureInputLayer,
+                                    pIFeatureClass = Get_ExportedShapefile(pIFeatureInputLayer,
                                 strResult + "Landuse_Filter", true);
                             pMap.ClearSelection();
                             pFeatureLayer = new FeatureLayer();
