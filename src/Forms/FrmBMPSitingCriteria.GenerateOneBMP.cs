@@ -36,7 +36,7 @@ namespace BMPSitingTool.Forms
                 SitingToolUtilities.Delete_Table(Settings.WorkingfolderParent, Settings.SoilTable);
                 SitingToolUtilities.Delete_Table(Settings.WorkingfolderParent, Settings.RasterLanduseTable);
 
-                SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, "SLOPE_Ras");
+                SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, Resource.SLOPERas);
                 SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, Settings.Soildata + "_Join");
                 SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, Settings.Roaddata);
                 SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, Settings.Streamdata);
@@ -113,7 +113,7 @@ namespace BMPSitingTool.Forms
 
             //Delete the BMP if exist
             var layer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer((strOriBMPType + Convert.ToString(SitingToolGlobal.appCount)), map);
-            map.DeleteLayer((ILayer)layer);
+            map.DeleteLayer(layer);
 
             bool ready_to_show = true;
             BMPobj oBMP = null;
@@ -124,10 +124,6 @@ namespace BMPSitingTool.Forms
             // it must be set before any criterion runs.
             strResult = strBMPType;
 
-
-            // Unit
-            double dblScaleFactor = 0.0;
-            dblScaleFactor = Get_Scale_Factor(map.MapUnits);
 
             //' temp feature class for every BMP
             IFeatureLayer pTempResultLayer = null;
@@ -143,11 +139,9 @@ namespace BMPSitingTool.Forms
             IFeatureLayer pTempDEMDrainageLaye = null;
             IFeatureLayer pTempDEMSlopeLaye = null;
 
-            string strWholeExtent = Resource.LayerWholeExtent;
-            string strWkspFolder = Settings.WorkingfolderParent;
             // The name carries both appCount and createdSoilCount, keeping the starting layer
             // distinct from ones left by earlier runs in the same working folder.
-            pTempResultLayer = GenerateLayerWholeExtent(strWkspFolder, strWholeExtent + "_" + Convert.ToString(SitingToolGlobal.appCount) + "_" + Convert.ToString(SitingToolGlobal.createdSoilCount));
+            pTempResultLayer = GenerateLayerWholeExtent(Settings.WorkingfolderParent, Resource.LayerWholeExtent + "_" + Convert.ToString(SitingToolGlobal.appCount) + "_" + Convert.ToString(SitingToolGlobal.createdSoilCount));
 
             // A criterion runs only when the practice enables it ("1") and an input layer is
             // configured; an empty setting skips it, leaving the result unfiltered by that
@@ -165,12 +159,12 @@ namespace BMPSitingTool.Forms
                 {
                     // The previous result is dropped even when the intersection failed, so on the
                     // failure path no partial layer stays on the map.
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempRoadLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempRoadLayer);
+                    map.DeleteLayer(pTempRoadLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempRoadLayer.Name);
                 }
                 if (pInterLayer1 != null)
@@ -196,12 +190,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer2 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempStreamLayer, strResult + "_Stream_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempStreamLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempStreamLayer);
+                    map.DeleteLayer(pTempStreamLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempStreamLayer.Name);
                 }
                 if (pInterLayer2 != null)
@@ -227,12 +221,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer3 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempWTLayer, strResult + "_WT_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempWTLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempWTLayer);
+                    map.DeleteLayer(pTempWTLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempWTLayer.Name);
                 }
                 if (pInterLayer3 != null)
@@ -255,12 +249,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer4 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempHSGLayer, strResult + "_HG_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempHSGLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempHSGLayer);
+                    map.DeleteLayer(pTempHSGLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempHSGLayer.Name);
                 }
                 if (pInterLayer4 != null)
@@ -285,12 +279,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer5 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempLanduseLayer, strResult + "_BB_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempLanduseLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempLanduseLayer);
+                    map.DeleteLayer(pTempLanduseLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempLanduseLayer.Name);
                 }
                 if (pInterLayer5 != null)
@@ -315,12 +309,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer = Get_Intersect_FeatureLayer(pTempResultLayer, pTempRasterLanduseLayer, strResult + "_Landuse_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempRasterLanduseLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempRasterLanduseLayer);
+                    map.DeleteLayer(pTempRasterLanduseLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempRasterLanduseLayer.Name);
                 }
                 if (pInterLayer != null)
@@ -345,12 +339,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer6 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempLandownerLayer, strResult + "_LO_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempLandownerLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempLandownerLayer);
+                    map.DeleteLayer(pTempLandownerLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempLandownerLayer.Name);
                 }
                 if (pInterLayer6 != null)
@@ -374,12 +368,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer7 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempImperviousLayer, strResult + "_IMP_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempImperviousLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempImperviousLayer);
+                    map.DeleteLayer(pTempImperviousLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempImperviousLayer.Name);
                 }
                 if (pInterLayer7 != null)
@@ -413,12 +407,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer8 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempDEMDrainageLaye, strResult + "_Flow_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempDEMDrainageLaye != null)
                 {
-                    map.DeleteLayer((ILayer)pTempDEMDrainageLaye);
+                    map.DeleteLayer(pTempDEMDrainageLaye);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempDEMDrainageLaye.Name);
                 }
                 if (pInterLayer8 != null)
@@ -443,12 +437,12 @@ namespace BMPSitingTool.Forms
                 pInterLayer9 = Get_Intersect_FeatureLayer(pTempResultLayer, pTempDEMSlopeLaye, strResult + "_Slope_" + Convert.ToString(SitingToolGlobal.appCount));
                 if (pTempResultLayer != null)
                 {
-                    map.DeleteLayer((ILayer)pTempResultLayer);
+                    map.DeleteLayer(pTempResultLayer);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempResultLayer.Name);
                 }
                 if (pTempDEMSlopeLaye != null)
                 {
-                    map.DeleteLayer((ILayer)pTempDEMSlopeLaye);
+                    map.DeleteLayer(pTempDEMSlopeLaye);
                     SitingToolUtilities.Delete_Dataset_ST(Settings.WorkingfolderParent, pTempDEMSlopeLaye.Name);
                 }
                 if (pInterLayer9 != null)
@@ -501,7 +495,7 @@ namespace BMPSitingTool.Forms
 
                 var selectBMPoriList = _selectedBMPType.SelectedBMP.GetEnumerator();
                 bool RoadIsNeed = false;
-                bool SteamIsNeed = false;
+                bool StreamIsNeed = false;
                 bool DemIsNeed = false;
                 bool SoilisNeed = false;
                 bool RasterIsNeed = false;
@@ -518,7 +512,7 @@ namespace BMPSitingTool.Forms
                     if (oBMP.DC_RB_State == "1")
                         RoadIsNeed = true;
                     if (oBMP.DC_SB_State == "1")
-                        SteamIsNeed = true;
+                        StreamIsNeed = true;
                     // Drainage and slope share the DEM, so either one makes it required.
                     if (oBMP.DC_DA_State == "1" | oBMP.DC_DS_State == "1")
                         DemIsNeed = true;
@@ -549,8 +543,8 @@ namespace BMPSitingTool.Forms
                     }
                 }
 
-                // Steam Layer
-                if ((SteamIsNeed & chkSB.Enabled))
+                // Stream Layer
+                if ((StreamIsNeed & chkSB.Enabled))
                 {
                     layerObj = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(Settings.Streamdata, map);
                     if ((layerObj == null))

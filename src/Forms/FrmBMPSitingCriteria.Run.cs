@@ -113,9 +113,6 @@ namespace BMPSitingTool.Forms
             {
                 SitingToolGlobal.createdSoilCount++;
                 SitingToolGlobal.slopeFilterCount++;
-                strBMPType = GetBMPLayerNameFromTypeName(item.ToString());
-
-                pFeatureLayer = (IFeatureLayer)SitingToolUtilities.GetInputFeatureLayer(strBMPType, pMap);
 
                 Generate_One_BMP(item.ToString(), ref pcolResult);
             }
@@ -185,7 +182,6 @@ namespace BMPSitingTool.Forms
             try
             {      
             
-            string strItem=null;
             System.Collections.IEnumerator item = pcolResult.GetEnumerator(); 
             int i=0;
             // Dissolve field list. The first entry is Resource.BMP and each later result adds
@@ -197,7 +193,6 @@ namespace BMPSitingTool.Forms
             strBMPnames = Resource.BMP;
             while (item.MoveNext())
             {
-                strItem = item.Current.ToString();
                 
             if (i > 0)
             {
@@ -216,7 +211,7 @@ namespace BMPSitingTool.Forms
                 pDSfeatLyr.Delete();
             }
 
-            pDSfeatLyr = SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Resource.Composite + Convert.ToSingle(SitingToolGlobal.appCount-1)) as IDataset;
+            pDSfeatLyr = SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Resource.Composite + Convert.ToString(SitingToolGlobal.appCount-1)) as IDataset;
             if (pDSfeatLyr !=null)
             {
                 if(pDSfeatLyr.CanDelete()==true)
@@ -287,7 +282,7 @@ namespace BMPSitingTool.Forms
             }
 
             IFeatureLayer pUnionFeatLyr=null;
-            pUnionFeatLyr = (IFeatureLayer)SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Resource.Union + Convert.ToString(itemcount - 1));
+            pUnionFeatLyr = SitingToolUtilities.GetFeatureLayer(Settings.WorkingfolderParent, Resource.Union + Convert.ToString(itemcount - 1));
             IFields pFieldsUnion = null;
             pFieldsUnion = pUnionFeatLyr.FeatureClass.Fields;
             int fieldcount = 0;
@@ -433,17 +428,17 @@ namespace BMPSitingTool.Forms
             pOutputFC = SitingToolUtilities.OpenShapeFile(Settings.WorkingfolderParent, strShapeFileName);                 
 
             string strFieldName = null;
-            int obj = 0;
+            int iField = 0;
 
             // ORIG_FID comes from the split tool. It is removed so the output keeps only the
             // fields it had before the split.
             strFieldName = "ORIG_FID";
                         
-            obj = pOutputFC.Fields.FindField(strFieldName);
+            iField = pOutputFC.Fields.FindField(strFieldName);
 
-            if (obj >= 0)
+            if (iField >= 0)
             {
-                pOutputFC.DeleteField(pOutputFC.Fields.get_Field(obj));
+                pOutputFC.DeleteField(pOutputFC.Fields.get_Field(iField));
             }
 
             pInFeatLyr = new FeatureLayerClass();
@@ -523,18 +518,18 @@ namespace BMPSitingTool.Forms
                     return;
             }
 
-            IFeatureRenderer fd = null;
-            fd = new SimpleRenderer();
+            IFeatureRenderer pRenderer = null;
+            pRenderer = new SimpleRenderer();
                         
-            ISimpleRenderer sd = null;
-            sd = (ISimpleRenderer) fd;
-            sd.Symbol = pSymbol;
-            IGeoFeatureLayer gd = null ;
-            gd = (IGeoFeatureLayer)pFeatLyr;
-            gd.Renderer = (IFeatureRenderer)fd;
-            IMapFrame mf = null;
-            mf = new MapFrame();
-            mf.Map = pMap;
+            ISimpleRenderer pSimpleRenderer = null;
+            pSimpleRenderer = (ISimpleRenderer) pRenderer;
+            pSimpleRenderer.Symbol = pSymbol;
+            IGeoFeatureLayer pGeoFeatureLayer = null ;
+            pGeoFeatureLayer = (IGeoFeatureLayer)pFeatLyr;
+            pGeoFeatureLayer.Renderer = pRenderer;
+            IMapFrame pMapFrame = null;
+            pMapFrame = new MapFrame();
+            pMapFrame.Map = pMap;
             pMxDocument.CurrentContentsView.Refresh(0);
             IActiveView pAv = (IActiveView)pMap;
             // Zoom to the layer so the new sites are in view.
@@ -571,14 +566,13 @@ namespace BMPSitingTool.Forms
         /// </summary>
         private bool Check_Expression(string strExp, bool bCanBeRange)
         {
-            bool Check_Expression = false;
+            bool bValid = false;
             string strValue = null;
             int nCharPos = 0;
             string strValue2 = null;
             try
             {
                 //Check if exp is >
-                nCharPos = 1;
                 strExp = strExp.Trim();
                 nCharPos = strExp.Trim().IndexOf('>');
                 if (nCharPos >= 0)
@@ -586,7 +580,7 @@ namespace BMPSitingTool.Forms
                     strValue = strExp.Trim().Substring(nCharPos + 1);
                     if (SitingToolUtilities.IsNumeric(strValue) & !(strValue.Contains('-')))
                     {
-                        Check_Expression = true;
+                        bValid = true;
                     }
                 }
                 // Check if exp is <
@@ -596,7 +590,7 @@ namespace BMPSitingTool.Forms
                         strValue = strExp.Trim().Substring(nCharPos + 1);
                         if (SitingToolUtilities.IsNumeric(strValue) & !(strValue.Contains('-')))
                         {
-                            Check_Expression = true;
+                            bValid = true;
                         }
                 }
                 // Check if exp is a range
@@ -611,7 +605,7 @@ namespace BMPSitingTool.Forms
                         strValue2 = strExp.Substring(nCharPos+1);
                         if (SitingToolUtilities.IsNumeric(strValue) &  !(strValue.Contains('-')) & SitingToolUtilities.IsNumeric(strValue2) & !(strValue2.Contains('-')))
                         {
-                            Check_Expression = true;
+                            bValid = true;
                         }
                     }
                 }
@@ -622,7 +616,7 @@ namespace BMPSitingTool.Forms
                 Logger.WriteToLog(SitingToolBar.LOGFILE, "Error at Check_Expression: " + err.Message);
             }
 
-            return Check_Expression;
+            return bValid;
         }
     }
 }
