@@ -84,7 +84,7 @@ namespace BMPSitingTool.Forms
             this.cmdAdd.TabIndex = 4;
             this.cmdAdd.Text = "Add";
             this.cmdAdd.UseVisualStyleBackColor = true;
-            this.cmdAdd.Click += new System.EventHandler(this.button1_Click);
+            this.cmdAdd.Click += new System.EventHandler(this.cmdAdd_Click);
             // 
             // cmdDel
             // 
@@ -114,7 +114,7 @@ namespace BMPSitingTool.Forms
             this.button1.TabIndex = 7;
             this.button1.Text = "Close";
             this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click_1);
+            this.button1.Click += new System.EventHandler(this.button1_Click);
             // 
             // FrmSelectBMPTypes
             // 

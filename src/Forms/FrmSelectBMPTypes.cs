@@ -133,7 +133,7 @@ namespace BMPSitingTool.Forms
 
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void cmdAdd_Click(object sender, EventArgs e)
         {
             ArrayList foundItemList = null;
 
@@ -232,7 +232,7 @@ namespace BMPSitingTool.Forms
             lstBMPSel.Sort();
         }
 
-        private void button1_Click_1(object sender, EventArgs e)
+        private void button1_Click(object sender, EventArgs e)
         {
             // Closing discards any moves that were not saved.
             this.Close();

@@ -35,7 +35,6 @@ namespace BMPSitingTool.Forms
     private Label label5;
     private Label label6;
     private BMPCriteria _bMPCriteria;
-    private IApplication m_application;
     private bool isHSG;
     private string bMPType;
     private FrmBMPSitingCriteria _frmBMPSitingCriteria;

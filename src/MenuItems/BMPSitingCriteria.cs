@@ -161,8 +161,7 @@ namespace BMPSitingTool.MenuItems
                 System.Drawing.Bitmap tempBitMap = new System.Drawing.Bitmap(GetType(), bitmapResourceName);
                 IntPtr intPtr = tempBitMap.GetHicon();
                 tempBitMap.Dispose();
-                System.Drawing.Icon tempICon = System.Drawing.Icon.FromHandle(intPtr);
-                m_frmBMPSitingCriteria.Icon = tempICon;
+                m_frmBMPSitingCriteria.Icon = System.Drawing.Icon.FromHandle(intPtr);
 
                 try
                 {
