@@ -49,7 +49,7 @@ namespace BMPSitingTool.Utilities
             // was already shown to the user.
             IFeatureClass pFeatClass = null;
 
-            BMPobj barriobj = null;
+            BMPobj oBMP = null;
             IWorkspaceFactory pWorkspaceFactory = null;
             IRasterWorkspace pRasterWorkspace = null;
             IRasterDataset pRasterDataset = null;
@@ -67,12 +67,12 @@ namespace BMPSitingTool.Utilities
             {
                 //Parse a filter from raster:
                 string strField = "";
-                // An empty BMP name leaves strField empty, and barriobj stays null. With pFilter
-                // set and strRaster equal to SLOPE, the slope branch below reads barriobj, so a
+                // An empty BMP name leaves strField empty, and oBMP stays null. With pFilter
+                // set and strRaster equal to SLOPE, the slope branch below reads oBMP, so a
                 // filter always needs a BMP name.
                 if (pBMPText != "")
                 {
-                    barriobj = pBMPCriteria.GetOneBMP(pBMPText);
+                    oBMP = pBMPCriteria.GetOneBMP(pBMPText);
                     // Only the SLOPE and FLOW rasters get a criterion field: DC_DS for slope and
                     // DC_DA for flow accumulation. Any other raster name leaves strField empty.
                     if (strRaster == Resource.SLOPE) strField = pBMPCriteria.GetOneBMP(pBMPText).DC_DS;
@@ -103,9 +103,9 @@ namespace BMPSitingTool.Utilities
                     {
                         // A weight state of "1" turns on weighted slope classes, where each class
                         // gets its own output value. Otherwise slope is reduced to a single class.
-                        if (barriobj.DC_DS_Weight_State == "1")
+                        if (oBMP.DC_DS_Weight_State == "1")
                         {
-                            strQuery = ParseCriteriaToExp(SitingToolUtilities.Parse_Expression2(barriobj.DC_DS_Weight, pParse, Ops.CellSize), strExp);
+                            strQuery = ParseCriteriaToExp(SitingToolUtilities.Parse_Expression2(oBMP.DC_DS_Weight, pParse, Ops.CellSize), strExp);
                         }
                         else
                         {
@@ -208,8 +208,6 @@ namespace BMPSitingTool.Utilities
         {
             string sQuery = null;
             int iMaxItems = 0;
-            string[] sList = null;
-            string[] aDescValue = null;
             string wWhereClause = null;
 
             try
@@ -336,10 +334,9 @@ namespace BMPSitingTool.Utilities
             {
                 pWorkspaceFactory = new ShapefileWorkspaceFactoryClass();
                 pPropertySet = new PropertySetClass();
-                Object Directory = strWorkspace;
                 // The shapefile workspace is opened from a DATABASE property set pointing at the
                 // folder, which is then checked for the dataset name.
-                pPropertySet.SetProperty("DATABASE", Directory);
+                pPropertySet.SetProperty("DATABASE", strWorkspace);
 
                 pFeatureWorkspace = (IFeatureWorkspace)pWorkspaceFactory.Open(pPropertySet, 0);
                 pWorkspace2 = (IWorkspace2)pFeatureWorkspace;
@@ -404,9 +401,7 @@ namespace BMPSitingTool.Utilities
             IFeatureLayerDefinition pLayerDefinition = null;
             IFeatureClass pJoinFeatureClass = null;
             IQueryFilter pQueryFilter = null;
-            IFeatureLayer pFeaturelayer = null;
-            IDataset pDataset = null;
-            IWorkspaceName pInputWSName = null;
+            IWorkspaceName pOutWSName = null;
 
             pRelationshipFactory = new MemoryRelationshipClassFactoryClass();
 
@@ -439,8 +434,8 @@ namespace BMPSitingTool.Utilities
 
                 IDataset pDs = (IDataset)pJoinFeatureClass;
                 IDatasetName pInDsName = (IDatasetName)pDs.FullName;
-                IFeatureClassName pInName = (IFeatureClassName)new FeatureClassName();
-                IDatasetName pOutDsName = (IDatasetName)pInName;
+                IFeatureClassName pOutFCName = (IFeatureClassName)new FeatureClassName();
+                IDatasetName pOutDsName = (IDatasetName)pOutFCName;
 
 
                 // The output name comes from the selection layer's alias, and the return statement
@@ -448,18 +443,18 @@ namespace BMPSitingTool.Utilities
                 pOutDsName.Name = pOutFeatureClass.AliasName + "_Join";
 
                 //Create a new workspace name
-                pInputWSName = (IWorkspaceName)new WorkspaceNameClass();
+                pOutWSName = (IWorkspaceName)new WorkspaceNameClass();
 
-                pInputWSName.PathName = settings.WorkingfolderParent;
+                pOutWSName.PathName = settings.WorkingfolderParent;
                 // The ProgID selects the shapefile factory, so the export is written as a .shp in
                 // WorkingfolderParent.
-                pInputWSName.WorkspaceFactoryProgID = "esriDataSourcesFile.shapefileworkspacefactory.1";
+                pOutWSName.WorkspaceFactoryProgID = "esriDataSourcesFile.shapefileworkspacefactory.1";
 
-                pOutDsName.WorkspaceName = pInputWSName;
+                pOutDsName.WorkspaceName = pOutWSName;
 
-                pInName.FeatureType = pJoinFeatureClass.FeatureType;
-                pInName.ShapeType = pJoinFeatureClass.ShapeType;
-                pInName.ShapeFieldName = pJoinFeatureClass.ShapeFieldName;
+                pOutFCName.FeatureType = pJoinFeatureClass.FeatureType;
+                pOutFCName.ShapeType = pJoinFeatureClass.ShapeType;
+                pOutFCName.ShapeFieldName = pJoinFeatureClass.ShapeFieldName;
 
                 IExportOperation pExOp = null;
                 pExOp = new ExportOperationClass();
@@ -494,9 +489,7 @@ namespace BMPSitingTool.Utilities
                 // goes on using, so they are not released here.
                 if (pJoinFeatureClass != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pJoinFeatureClass);
                 if (pQueryFilter != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pQueryFilter);
-                if (pFeaturelayer != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pFeaturelayer);
-                if (pDataset != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pDataset);
-                if (pInputWSName != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pInputWSName);
+                if (pOutWSName != null) ESRI.ArcGIS.ADF.ComReleaser.ReleaseCOMObject(pOutWSName);
                 #endregion
             }
             return pOutFeatureClass.AliasName + "_Join";
@@ -659,7 +652,7 @@ namespace BMPSitingTool.Utilities
             IRasterAnalysisGlobalEnvironment pRastAnalEnv;
             double zFac;
             IGeoDataset pOutputGeoDataset;
-            ISaveAs2 ipIDataSet2;
+            ISaveAs2 pSaveAs2;
             RasterOperators Ops = null;
             IMapAlgebraOp pAlgebraOp = null;
             object sfractor = 0;
@@ -695,11 +688,11 @@ namespace BMPSitingTool.Utilities
                 // Derive slope from the raster
                 pOutputGeoDataset = pSurfaceOp.Slope((IGeoDataset)pRaster, esriGeoAnalysisSlopeEnum.esriGeoAnalysisSlopePercentrise, ref sfractor);
                 //Convert this to an ISaveAs2
-                ipIDataSet2 = (ISaveAs2)pOutputGeoDataset;
+                pSaveAs2 = (ISaveAs2)pOutputGeoDataset;
 
 
                 pOutWS = pWorkspaceFactory.OpenFromFile(settings.Rasterfolder, 0);
-                ipIDataSet2.SaveAsRasterDataset("dSlope", pOutWS, Resource.GRID, null);
+                pSaveAs2.SaveAsRasterDataset("dSlope", pOutWS, Resource.GRID, null);
 
                 //Recalculate the Slope layer as integer
                 Ops = new RasterOperators(settings, pMap);

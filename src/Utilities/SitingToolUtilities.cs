@@ -29,8 +29,7 @@ namespace BMPSitingTool.Utilities
             bool savedStatus = false;
             try
             {
-                string strPath = null;
-                strPath = DefineApplicationPath_ST(m_application);
+                DefineApplicationPath_ST(m_application);
 
                 string strTitle = null;
                 strTitle = m_application.Document.Title;
@@ -116,7 +115,7 @@ namespace BMPSitingTool.Utilities
             try
             {
                 string docPath = null;
-                string strPath = "";
+                string strMessage = "";
 
                 docPath = m_application.Document.Title;
                 docPath = docPath.Replace(".mxd", "");
@@ -124,68 +123,68 @@ namespace BMPSitingTool.Utilities
 
                 if (docPath.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in the map document name and path." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in the map document name and path." + Environment.NewLine;
                 }
 
                 // Each setting must be non-null. A null value throws, and the catch returns false.
                 if (m_settings.DEMdata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in DEM layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in DEM layer." + Environment.NewLine;
                 }
 
                 if (m_settings.Landusedata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in land use layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in land use layer." + Environment.NewLine;
                 }
 
                 if (m_settings.RasterLanduseData.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in land use raster layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in land use raster layer." + Environment.NewLine;
                 }
 
                 if (m_settings.Roaddata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in road layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in road layer." + Environment.NewLine;
                 }
 
                 if (m_settings.Soildata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in soil layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in soil layer." + Environment.NewLine;
                 }
 
                 if (m_settings.Streamdata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in stream layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in stream layer." + Environment.NewLine;
                 }
 
                 if (m_settings.Imperviousdata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in impervious layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in impervious layer." + Environment.NewLine;
                 }
 
                 if (m_settings.WTdata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in ground water depth layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in ground water depth layer." + Environment.NewLine;
                 }
 
                 if (m_settings.SoilTable.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in soil table." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in soil table." + Environment.NewLine;
                 }
 
                 if (m_settings.RasterLanduseTable.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in land use lookup table." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in land use lookup table." + Environment.NewLine;
                 }
 
                 if (m_settings.Landownerdata.IndexOf(" ", 0) >= 0)
                 {
-                    strPath = strPath + "There should not be spaces in land ownership layer." + Environment.NewLine;
+                    strMessage = strMessage + "There should not be spaces in land ownership layer." + Environment.NewLine;
                 }
 
-                if (strPath != "")
+                if (strMessage != "")
                 {
-                    MessageBox.Show((strPath), Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    MessageBox.Show((strMessage), Resource.BMPSitingTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return chkPath;
                 }
             }
@@ -450,18 +449,17 @@ namespace BMPSitingTool.Utilities
             IWorkspaceFactory pWorkspaceFactory = null;
             IPropertySet pPropertySet = null;
             IFeatureWorkspace pFeatWorkspace = null;
-            bool boolWs = false;
             try
             {
                 // Create the memory workspace factory
                 IWorkspaceFactory pMemoryWorkspaceFactory = new InMemoryWorkspaceFactoryClass();
 
                 // Create a new memory workspace whose name is arbitrary
-                IWorkspaceName pMemoryWorkspaceName = pMemoryWorkspaceFactory.Create("", "in_memory", null, 0);
+                pMemoryWorkspaceFactory.Create("", Resource.InMemory, null, 0);
                 pWorkspaceFactory = new ShapefileWorkspaceFactoryClass();
 
                 pPropertySet = new PropertySetClass();
-                pPropertySet.SetProperty("DATABASE", "in_memory");
+                pPropertySet.SetProperty("DATABASE", Resource.InMemory);
                 pFeatWorkspace = (IFeatureWorkspace)pMemoryWorkspaceFactory.Open(pPropertySet, 0);
                 pFC = pFeatWorkspace.OpenFeatureClass(name);
             }
