@@ -452,7 +452,6 @@ namespace BMPSitingTool.Forms
     /// </summary>
     private void Populate_Criteria_Weight()
     {
-      bool test = true;
       string criteriaWeightText = null;
       string[] sCriteriaWeight = null;
       string[] weightPair = null;
@@ -469,7 +468,7 @@ namespace BMPSitingTool.Forms
       }
       else
       {
-        if (isHSG == test)
+        if (isHSG)
         {
           if ((!string.IsNullOrEmpty(oneBmpObj.DC_HG_Weight)))
           {
@@ -515,7 +514,6 @@ namespace BMPSitingTool.Forms
     }
     private void FrmWeightCriteria_Load(object sender, EventArgs e)
     {
-      bool test = true;
       //**** this is used for weighted criteria
       BMPobj oneBmpObj = _bMPCriteria.GetOneBMP(bMPType);
       if (!isHSG)
@@ -533,7 +531,7 @@ namespace BMPSitingTool.Forms
       }
       else
       {
-        if (isHSG == test)
+        if (isHSG)
         {
           if (oneBmpObj.DC_HG_Weight_State == "1")
           { chkCriteria.CheckState = CheckState.Checked; }
